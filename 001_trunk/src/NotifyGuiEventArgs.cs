@@ -1,0 +1,11 @@
+using System;
+
+namespace Elvovia.Setup.ClassLibraries.CustomActions
+{
+    /// <summary>
+    /// Delegate: notify status to gui
+    /// </summary>
+    /// <param name="sender">Source of this event</param>
+    /// <param name="a">Arguments of the event</param>
+    public delegate void NotifyGuiEventHandler(object sender, NotifyGuiEventArgs a);
+}
