@@ -9,7 +9,6 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
     using Elvovia.Setup.ClassLibraries.FileIniParser;
 
-    using Elvovia.Setup.ClassLibraries.CustomActions.Omnia.OmniaService;
     using Elvovia.Setup.ClassLibraries.FileConfigParser;
 
     using System.Collections.Generic;
@@ -191,7 +190,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool bAbortIfIdentical = false;
             InstallationType iInstallationType = GetInstallationType(bAbortIfIdentical);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaNTCIP1206Adapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -212,7 +211,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaNTCIP1206Adapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -463,7 +462,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool bAbortIfIdentical = false;
             InstallationType iInstallationType = GetInstallationType(bAbortIfIdentical);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaMVDSAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -484,7 +483,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaMVDSAdapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -718,7 +717,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool bAbortIfIdentical = false;
             InstallationType iInstallationType = GetInstallationType(bAbortIfIdentical);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaIRDAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -739,7 +738,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaIRDAdapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

@@ -273,7 +273,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             SetupTools.InstallationType iInstallationType;
             iInstallationType = this.GetInstallationType(bHBI);
-            if (iInstallationType != SetupTools.InstallationType.New_Install)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string outputFolder = OmniaNTCIP1203Adapter_BackupResources(iInstallationType);
 
@@ -297,7 +297,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType;
             iInstallationType = this.GetInstallationType(bNewInstall);
-            if (iInstallationType != SetupTools.InstallationType.New_Install)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = this._dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -582,7 +582,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             SetupTools.InstallationType iInstallationType;
             iInstallationType = this.GetInstallationType(bHBI);
-            if (iInstallationType != SetupTools.InstallationType.New_Install)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string outputFolder = DbMachineBackupResources(iInstallationType);
 
@@ -606,7 +606,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType;
             iInstallationType = this.GetInstallationType(bNewInstall);
-            if (iInstallationType != SetupTools.InstallationType.New_Install)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = this._dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

@@ -544,7 +544,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bCreateBackup);
 
             // Se presente una versione precedente effettuo il backup
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Se eseguo un BACKUP avvengono azioni di Cancellazione/Spostamento dei file di log del server
                 // appena fatto il backup bisogna di nuovo impostare la directory di backup nel registro
@@ -574,7 +574,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // Definisco il tipo d'installazione per distinguere i backup ed identificarli poi in caso di ripristino
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Imposto la data dell'ultimo aggiornamento
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -979,7 +979,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bCreateBackup);
 
             // Se presente una versione precedente effettuo il backup
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Se eseguo un BACKUP avvengono azioni di Cancellazione/Spostamento dei file di log del server
                 // appena fatto il backup bisogna di nuovo impostare la directory di backup nel registro
@@ -1009,7 +1009,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // Definisco il tipo d'installazione per distinguere i backup ed identificarli poi in caso di ripristino
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Imposto la data dell'ultimo aggiornamento
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");

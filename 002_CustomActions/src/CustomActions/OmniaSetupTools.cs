@@ -193,7 +193,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bOutputBackupDirIfInstallationLaterReinstallation);
 
 
-            if (iInstallationType != InstallationType.NEW_INSTALL)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string backupDir = OmniaDataSync_BackupResources(iInstallationType);
 
@@ -216,7 +216,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NEW_INSTALL)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -563,7 +563,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bOutputBackupDirIfInstallationLaterReinstallation);
 
 
-            if (iInstallationType != InstallationType.NEW_INSTALL)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string backupDir = OmniaAssetManagementSystems_BackupResources(iInstallationType);
 
@@ -586,7 +586,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NEW_INSTALL)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -844,7 +844,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bOutputBackupDirIfInstallationLaterReinstallation);
 
 
-            if (iInstallationType != InstallationType.NEW_INSTALL)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string backupDir = OmniaUTCInterface_BackupResources(iInstallationType);
 
@@ -867,7 +867,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NEW_INSTALL)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Configuration.Install;
 
 using Elvovia.Setup.ClassLibraries.CustomActions;
-using Elvovia.Setup.ClassLibraries.CustomActions.Framework;
 
 using Elvovia.Setup.ClassLibraries.FileIniParser;
 using Elvovia.Setup.ClassLibraries.FileConfigParser;
@@ -131,7 +130,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // Check che installazione è UPGRADE o UPDATE
             SetupTools.InstallationType iInstallationType = GetInstallationType(bDeleteBackupDirAfterRestore);
 
-            if (iInstallationType != InstallationType.NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaOPCUAElectronicSignsServer_BackupResources(iInstallationType);
 
@@ -160,7 +159,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -430,7 +429,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // Check che installazione è UPGRADE o UPDATE
             SetupTools.InstallationType iInstallationType = GetInstallationType(bDeleteBackupDirAfterRestore);
 
-            if (iInstallationType != InstallationType.NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaLCSEngine_BackupResources(iInstallationType);
 
@@ -459,7 +458,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -744,7 +743,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // Check che installazione è UPGRADE o UPDATE
             SetupTools.InstallationType iInstallationType = GetInstallationType(bDeleteBackupDirAfterRestore);
 
-            if (iInstallationType != InstallationType.NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaWonderwareAdapter_BackupResources(iInstallationType);
 
@@ -773,7 +772,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

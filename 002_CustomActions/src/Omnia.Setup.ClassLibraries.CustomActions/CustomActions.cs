@@ -195,6 +195,49 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             this.DeletePathRecursively(strDirKeys, true);
             }
 
+        public void OmniaDataLakeAdapter_BackupBeforeUninstall()
+            {
+            bool bIgnoreLogFileCopy = false;
+
+            //Verifico il tipo di installazione
+            InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
+
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
+                {
+                //Backup configurazione pre Uninstall
+                string strBackupDir = GetBackupDir(iInstallationType);
+
+                OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
+                OSP.BackupDir = strBackupDir;
+                OSP.SetBackupDirInRegistry();
+
+                Log("---------------------------------------------------------------------------------------");
+
+                string strTargetDir = this.OSP.TargetDir + @"Microservices";
+                string strBackup = strBackupDir + @"\Microservices";
+
+                //DataLakeAdapter
+                string strDataLakeAdapterTargetDir = strTargetDir + @"\Adapters\DataLakeAdapter";
+                string strDataLakeAdapterBackupDir = strBackup + @"\Adapters\DataLakeAdapter";
+                this.CopyDirectory(strDataLakeAdapterTargetDir, strDataLakeAdapterBackupDir);
+
+                Log("************* End Backup **************");
+
+                if (bIgnoreLogFileCopy == false)
+                    {
+                    //Copio i file di Log all'interno della cartella di Backup
+                    string strTargetLogDir = this.OSP.TargetDir + @"Installer\OmniaSetupDataLakeAdapterCustomActions";
+                    string strLogFilter = "*_" + MS_DLA_ADAPTER_SETUP_PRODUCT_LOG;
+                    MoveFileTypeFromDirectory(strTargetLogDir, strBackupDir, strLogFilter, true);
+                    }
+                }
+            else
+                {
+                Log("New installation - no backup to be performed");
+                }
+
+            }
+
         public void OmniaDataLakeAdapter_UninstallActions()
             {
             Log("---------------------------------------------------------------------------------------");
@@ -291,7 +334,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             //Verifico il tipo di installazione
             InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
 
-            if (iInstallationType != InstallationType.iNew)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
                 //Backup configurazione pre Uninstall
                 string strBackupDir = OmniaARHAdapter_BackupResources(iInstallationType);
@@ -317,7 +360,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.iNew)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
                 //Imposto esito installazione
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -629,7 +672,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             //Verifico il tipo di installazione
             InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
 
-            if (iInstallationType != InstallationType.iNew)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
                 //Backup configurazione pre Uninstall
                 string strBackupDir = OmniaSignalFeedbackExporter_BackupResources(iInstallationType);
@@ -655,7 +698,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.iNew)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
                 //Imposto esito installazione
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -1001,7 +1044,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             //Verifico il tipo di installazione
             InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
 
-            if (iInstallationType != InstallationType.iNew)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
                 //Backup configurazione pre Uninstall
                 string strBackupDir = OmniaPTVAdapter_BackupResources(iInstallationType);

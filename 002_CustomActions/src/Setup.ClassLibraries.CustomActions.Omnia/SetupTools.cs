@@ -130,7 +130,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bLocal);
 
             // Backup before uninstallation
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Create the new backup directory and backup all
                 string strNewBackupDir = OmniaRMCDataSync_BackupResources(iInstallationType);
@@ -164,7 +164,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             switch (iInstallationType)
             {
                 // Update date only if it has not a new installazion
-                case InstallationType.NewInstallation:
+                case InstallationType.NEW_INSTALLATION:
                     Log("New installation - no update time will be inserted in the registry");
                     break;
                 default:
@@ -595,7 +595,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bLocal);
 
             // Backup before uninstallation
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Create the new backup directory and backup all
                 string strNewBackupDir = OmniaQMICAdapter_BackupResources(iInstallationType);
@@ -629,7 +629,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             switch (iInstallationType)
             {
                 // Update date only if it has not a new installazion
-                case InstallationType.NewInstallation:
+                case InstallationType.NEW_INSTALLATION:
                     Log("New installation - no update time will be inserted in the registry");
                     break;
                 default:
@@ -1038,7 +1038,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bLocal);
 
             // Backup before uninstallation
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Create the new backup directory and backup all
                 string strNewBackupDir = OmniaISUAdapter_BackupResources(iInstallationType);
@@ -1072,7 +1072,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             switch (iInstallationType)
             {
                 // Update date only if it has not a new installazion
-                case InstallationType.NewInstallation:
+                case InstallationType.NEW_INSTALLATION:
                     Log("New installation - no update time will be inserted in the registry");
                     break;
                 default:

@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Net.NetworkInformation;
 using System.Configuration.Install;
 using System.Windows.Forms;
-using Elvovia.Setup.ClassLibraries.CustomActions.Controls;
 using Elvovia.Setup.ClassLibraries.FileIniParser;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -39,7 +38,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             string strMicroservicesRoot = strOmniaNetDirRoot + "Microservices";
 
-            base.GetDimAndStep(strMicroservicesRoot, ref lDim, ref iStep);
+            GetDimAndStep(strMicroservicesRoot, ref lDim, ref iStep);
             return;
         }
 
@@ -77,7 +76,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != SetupTools.InstallationType.NewInstallation)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strTargetDir = OmniaRTMSAdapter_BackupResources(iInstallationType);
 
@@ -104,7 +103,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != SetupTools.InstallationType.NewInstallation)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -379,7 +378,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != SetupTools.InstallationType.NewInstallation)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strTargetDir = OmniaInstationAdapter_BackupResources(iInstallationType);
 
@@ -406,7 +405,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != SetupTools.InstallationType.NewInstallation)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -682,7 +681,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             string strMicroservicesRoot = strOmniaNetDirRoot + "Microservices";
 
-            base.GetDimAndStep(strMicroservicesRoot, ref lDim, ref iStep);
+            GetDimAndStep(strMicroservicesRoot, ref lDim, ref iStep);
             return;
         }
 
@@ -720,7 +719,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != SetupTools.InstallationType.NewInstallation)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strTargetDir = OmniaDatex2Interface_BackupResources(iInstallationType);
 
@@ -747,7 +746,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != SetupTools.InstallationType.NewInstallation)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -1003,7 +1002,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             string strMicroservicesRoot = strOmniaNetDirRoot + "Microservices";
 
-            base.GetDimAndStep(strMicroservicesRoot, ref lDim, ref iStep);
+            GetDimAndStep(strMicroservicesRoot, ref lDim, ref iStep);
             return;
         }
 

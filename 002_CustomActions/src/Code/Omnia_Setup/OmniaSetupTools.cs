@@ -246,7 +246,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool bIgnoreAppPool = false;
 
             InstallationType iInstallationType = GetInstallationType(bIgnoreAppPool);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaCCAMMessageGenerator_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
@@ -272,7 +272,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 		public void OmniaCCAMMessageGenerator_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -570,7 +570,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 			bool bIgnoreAppPool = false;
 
 			InstallationType iInstallationType = GetInstallationType(bIgnoreAppPool);
-			if (iInstallationType != InstallationType.NewInstallation)
+			if (iInstallationType != InstallationType.NEW_INSTALLATION)
 			{
 				string strBackupDir = OmniaAssetDiscoveryAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
@@ -596,7 +596,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 		public void OmniaAssetDiscoveryAdapter_SetUpdateInfo(bool bNewInstall)
 		{
 			InstallationType iInstallationType = GetInstallationType(bNewInstall);
-			if (iInstallationType != InstallationType.NewInstallation)
+			if (iInstallationType != InstallationType.NEW_INSTALLATION)
 			{
 				OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 				OSP.SetLastProductUpdateInRegistry();
@@ -917,7 +917,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 			bool bIgnoreAppPool = false;
 
 			InstallationType iInstallationType = GetInstallationType(bIgnoreAppPool);
-			if (iInstallationType != InstallationType.NewInstallation)
+			if (iInstallationType != InstallationType.NEW_INSTALLATION)
 			{
 				string strBackupDir = OmniaFLUXAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
@@ -943,7 +943,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 		public void OmniaFLUXAdapter_SetUpdateInfo(bool bNewInstall)
 		{
 			InstallationType iInstallationType = GetInstallationType(bNewInstall);
-			if (iInstallationType != InstallationType.NewInstallation)
+			if (iInstallationType != InstallationType.NEW_INSTALLATION)
 			{
 				OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 				OSP.SetLastProductUpdateInRegistry();

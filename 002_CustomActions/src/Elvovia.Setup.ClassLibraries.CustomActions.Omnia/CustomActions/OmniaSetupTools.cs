@@ -218,7 +218,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // For backup
             bool bViewLogWin = false;
             InstallationType iInstallationType = GetInstallationType(bViewLogWin);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Backup
                 string strBackupDir = OmniaTattileAdapter_BackupResources(iInstallationType);
@@ -245,7 +245,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // For backup
             bool bViewLogWin = bNewInstall;
             InstallationType iInstallationType = GetInstallationType(bViewLogWin);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Update registry entries (if applicable)
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -504,7 +504,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // For backup
             bool bViewLogWin = false;
             InstallationType iInstallationType = GetInstallationType(bViewLogWin);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Backup
                 string strBackupDir = OmniaQPROAdapter_BackupResources(iInstallationType);
@@ -531,7 +531,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // For backup
             bool bViewLogWin = bNewInstall;
             InstallationType iInstallationType = GetInstallationType(bViewLogWin);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Update registry entries (if applicable)
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -802,7 +802,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // For backup
             bool bViewLogWin = false;
             InstallationType iInstallationType = GetInstallationType(bViewLogWin);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Backup
                 string strBackupDir = OmniaSWARMAdapter_BackupResources(iInstallationType);
@@ -829,7 +829,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // For backup
             bool bViewLogWin = bNewInstall;
             InstallationType iInstallationType = GetInstallationType(bViewLogWin);
-            if (iInstallationType != InstallationType.NewInstallation)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Update registry entries (if applicable)
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");

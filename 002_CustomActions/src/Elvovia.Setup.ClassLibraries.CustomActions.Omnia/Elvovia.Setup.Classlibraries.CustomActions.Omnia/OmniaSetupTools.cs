@@ -347,7 +347,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             iInstallationType = GetInstallationType(bLipsiaOnlyMode);
 
 
-            if (iInstallationType != InstallationType.IT_NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Execute backup actions
                 string strCompleteDestDir = OmniaADAMAdapter_BackupResources(iInstallationType);
@@ -377,7 +377,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.IT_NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 
@@ -729,7 +729,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             iInstallationType = GetInstallationType(bLipsiaOnlyMode);
 
 
-            if (iInstallationType != InstallationType.IT_NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Execute backup actions
                 string strCompleteDestDir = OmniaCitilogAdapter_BackupResources(iInstallationType);
@@ -759,7 +759,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.IT_NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 

@@ -7,7 +7,7 @@ using System.Data.SqlClient;
 
 namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 {
-    public class OmniaSetupTools : SetupTools
+    public partial class OmniaSetupTools : SetupTools
     {
         // Product Specific Constants
         public static string DBS_REGISTRY_SUBKEY_PRODUCT_INFO = @"Braroro Elvovia Omnia DBComponents";

@@ -111,7 +111,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // test if installed version and get BackupDir
             bool bDirInRegistry = false;
             InstallationType iInstallationType = GetInstallationType(bDirInRegistry);
-            if (iInstallationType != InstallationType.Unknown)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // backup
                 string strBackupDir = OmniaSignalGroups_BackupResources(iInstallationType);
@@ -143,7 +143,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaSignalGroups_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.Unknown)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -369,7 +369,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // test if installed version and get BackupDir
             bool bDirInRegistry = false;
             InstallationType iInstallationType = GetInstallationType(bDirInRegistry);
-            if (iInstallationType != InstallationType.Unknown)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // backup
                 string strBackupDir = OmniaAPMAdapter_BackupResources(iInstallationType);
@@ -401,7 +401,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaAPMAdapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.Unknown)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -641,7 +641,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // test if installed version and get BackupDir
             bool bDirInRegistry = false;
             InstallationType iInstallationType = GetInstallationType(bDirInRegistry);
-            if (iInstallationType != InstallationType.Unknown)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // backup
                 string strBackupDir = OmniaWorkFlowManager_BackupResources(iInstallationType);
@@ -666,7 +666,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaWorkFlowManager_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.Unknown)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

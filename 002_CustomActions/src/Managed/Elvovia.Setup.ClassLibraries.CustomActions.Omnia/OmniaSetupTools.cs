@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using oisp = Elvovia.Setup.ClassLibraries.CustomActions.Omnia.OmniaIniStringParserConstants;
 
 namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 {
@@ -258,10 +257,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaGENETECAdapter_BackupBeforeUninstall()
         {
             bool bIsUpgrade = false;
-            SetupTools.InstallationType iInstallationType = SetupTools.InstallationType.ITsClean;
+            SetupTools.InstallationType iInstallationType = SetupTools.InstallationType.NEW_INSTALLATION;
 
             iInstallationType = GetInstallationType(bIsUpgrade);
-            if (iInstallationType != SetupTools.InstallationType.ITsClean)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strESBackupDir = OmniaGENETECAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -285,7 +284,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaGENETECAdapter_SetUpdateInfo(bool bNewInstall)
         {
             SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != SetupTools.InstallationType.ITsClean)
+            if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

@@ -98,7 +98,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool isDevEnv = false;
             SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
             //Personalizziamo le azioni da parte del product
-            if (iInstallationType != InstallationType.NewInstall )
+            if (iInstallationType != InstallationType.NEW_INSTALLATION )
             {
                 string strBackupDir = OmniaQuavenor2020_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -122,7 +122,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
             //Personalizziamo le azioni da parte del product
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -391,7 +391,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool isDevEnv = false;
             SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
             //Personalizziamo le azioni da parte del product
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaOHVDAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -415,7 +415,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
             //Personalizziamo le azioni da parte del product
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -799,7 +799,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             OmniaWebBackupResources_GetStep(strOmniaNetDirRoot, ref iTotalSteps);
             OSP.BackupDir = strBackupDir;
             OSP.SetBackupDirInRegistry();
-            FireProgressBarEvent("progress_bar", "OmniaWebBackupResources", iTotalSteps);
+            FireProgressBarEvent("progress_bar", "OmniaWebBackupResources", iTotalSteps, -1);
             Log("---------------------------------------------------------------------------------------");
             string target_path_data = OSP.TargetDir;
             string targetDirWeb = (target_path_data + "Web");
@@ -811,7 +811,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             CopyDirectory(targetDireDesktopApp, targetBackUpDireDesktopApp);
             CopyDirectory(targetDireServicesApp, targetBackUpDireServicesApp);
 
-            FireProgressBarEvent("progress_bar", "OmniaWebBackupResources", -1);
+            FireProgressBarEvent("progress_bar", "OmniaWebBackupResources", -1, -1);
             return strBackupDir;
 
         }
@@ -826,7 +826,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             OmniaWebBackupResources_GetStep(srcRoot, ref iTotalSteps);
             OSP.BackupDir = strBackupDir;
             OSP.SetBackupDirInRegistry();
-            FireProgressBarEvent("progress_bar", "OmniaWebCommonsBackupResources", iTotalSteps);
+            FireProgressBarEvent("progress_bar", "OmniaWebCommonsBackupResources", iTotalSteps, -1);
             Log("---------------------------------------------------------------------------------------");
             string stringPathSrcDir = OSP.TargetDir;
             string stringSrcPathWebUtility = stringPathSrcDir + "WebUtility";
@@ -837,7 +837,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             CopyDirectory(stringSrcPathWebUtility, stringBackUpPathWebUtility);
             CopyDirectory(stringSrcPathWebCommons, stringBackUpPathWebCommons);
 
-            FireProgressBarEvent("progress_bar", "OmniaWebCommonsBackupResources", -1);
+            FireProgressBarEvent("progress_bar", "OmniaWebCommonsBackupResources", -1, -1);
             return strBackupDir;
 
         }
@@ -847,7 +847,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool isDevEnv = false;
             SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaWebCommonsBackupResources(iInstallationType);
                 Log("************* End Backup **************");
@@ -869,7 +869,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool isDevEnv = false;
             SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
             //Personalizziamo le azioni da parte del product
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = GetBackupDir(iInstallationType);
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");

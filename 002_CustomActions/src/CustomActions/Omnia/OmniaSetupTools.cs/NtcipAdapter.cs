@@ -127,7 +127,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             // Evaluate Installation Type
             InstallationType enumInstallationType = GetInstallationType(bNotifyBackupDir);
 
-            if (enumInstallationType != InstallationType.NewInstall)
+            if (enumInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 String strBackupDir = OmniaNTCIPAdapter_BackupResources(enumInstallationType);
 
@@ -154,7 +154,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = this._dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

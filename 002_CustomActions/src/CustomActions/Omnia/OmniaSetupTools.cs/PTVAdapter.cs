@@ -17,7 +17,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = this._dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

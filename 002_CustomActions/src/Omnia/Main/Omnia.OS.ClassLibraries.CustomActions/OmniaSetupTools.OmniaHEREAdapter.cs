@@ -195,7 +195,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             InstallationType iInstallationType = GetInstallationType(bCreateFolderOnRoot);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 #region Old Installation
                 //Backup up resources, if the installation is not new OR there's an installed instance
@@ -231,7 +231,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 //If installation is not new, proceed
 
@@ -587,7 +587,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             InstallationType iInstallationType = GetInstallationType(bCreateFolderOnRoot);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 //Backup up resources, if the installation is not new OR there's an installed instance
                 string strNewBackupDir = GetBackupDir(iInstallationType);
@@ -633,7 +633,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 //If installation is not new, proceed
 
@@ -870,7 +870,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             InstallationType iInstallationType = GetInstallationType(bCreateFolderOnRoot);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 #region Old Installation
                 //Backup up resources, if the installation is not new OR there's an installed instance
@@ -906,7 +906,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 //If installation is not new, proceed
 

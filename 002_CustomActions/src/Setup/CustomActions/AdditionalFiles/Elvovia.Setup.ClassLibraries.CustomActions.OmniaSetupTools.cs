@@ -149,7 +149,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool bTestTheScript = false;
             InstallationType iInstallationType = GetInstallationType(bTestTheScript);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaTomTomRealTimeDataFeedAdapter_BackupResources(iInstallationType);
 
@@ -176,7 +176,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -501,7 +501,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool bTestTheScript = false;
             InstallationType iInstallationType = GetInstallationType(bTestTheScript);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaSCATSAdapter_BackupResources(iInstallationType);
 
@@ -528,7 +528,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -850,7 +850,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             bool bTestTheScript = false;
             InstallationType iInstallationType = GetInstallationType(bTestTheScript);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaElectronicSigns_BackupResources(iInstallationType);
 
@@ -877,7 +877,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-            if (iInstallationType != InstallationType.NewInstall)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();

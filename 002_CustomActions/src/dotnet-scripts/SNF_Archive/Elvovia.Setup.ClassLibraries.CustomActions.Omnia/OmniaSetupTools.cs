@@ -4,9 +4,7 @@ using System.Diagnostics.Eventing.Reader;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.IO;
-using Elvovia.Setup.ClassLibraries.IniParser;
 using Elvovia.Setup.ClassLibraries.FileIniParser;
-using Elvovia.Setup.ClassLibraries.JsonParser;
 using Elvovia.Setup.ClassLibraries.FileConfigParser;
 using Elvovia.Setup.ClassLibraries.FileJsonParser;
 

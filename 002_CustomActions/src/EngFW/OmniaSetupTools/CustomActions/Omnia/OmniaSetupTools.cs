@@ -43,7 +43,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 
 
 			InstallationType iInstallationType = GetInstallationType(bRemoveSetupLog);
-			if (iInstallationType != InstallationType.NEW) {
+			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				string sBkDir = OmniaElasticAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
@@ -61,7 +61,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 		public void OmniaElasticAdapter_SetUpdateInfo(bool bNewInstall) {
 			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-			if (iInstallationType != InstallationType.NEW) {
+			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 				OSP.SetLastProductUpdateInRegistry();
 			} else {
@@ -320,7 +320,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 			bool bRemoveSetupLog = false;
 
 			InstallationType iInstallationType = GetInstallationType(bRemoveSetupLog);
-			if (iInstallationType != InstallationType.NEW) {
+			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				string sBkDir = OmniaCoreExtensionManagers_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
@@ -338,7 +338,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 		public void OmniaCoreExtensionManagers_SetUpdateInfo(bool bNewInstall) {
 			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-			if (iInstallationType != InstallationType.NEW) {
+			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 				OSP.SetLastProductUpdateInRegistry();
 			} else {
@@ -657,7 +657,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 			bool bRemoveSetupLog = false;
 
 			InstallationType iInstallationType = GetInstallationType(bRemoveSetupLog);
-			if (iInstallationType != InstallationType.NEW) {
+			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				string sBkDir = OmniaTomTomIntermediateTrafficAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
@@ -675,7 +675,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 		public void OmniaTomTomIntermediateTrafficAdapter_SetUpdateInfo(bool bNewInstall) {
 			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
-			if (iInstallationType != InstallationType.NEW) {
+			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 				OSP.SetLastProductUpdateInRegistry();
 			} else {

@@ -134,7 +134,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool bDeleteOldBackups = false;
             InstallationType iInstallationType = GetInstallationType(bDeleteOldBackups);
-            if (iInstallationType != InstallationType.Install)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupRoot = OmniaNTCIP1204Adapter_BackupResources(iInstallationType);
 
@@ -157,7 +157,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaNTCIP1204Adapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.Install)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strProductCurrentDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
 
@@ -436,7 +436,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool bDeleteOldBackups = false;
             InstallationType iInstallationType = GetInstallationType(bDeleteOldBackups);
-            if (iInstallationType != InstallationType.Install)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupRoot = OmniaIVRIDispatcherAdapter_BackupResources(iInstallationType);
 
@@ -459,7 +459,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaIVRIDispatcherAdapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.Install)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strProductCurrentDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.LastProductUpdateDate = strProductCurrentDate;
@@ -716,7 +716,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             bool bDeleteOldBackups = false;
             InstallationType iInstallationType = GetInstallationType(bDeleteOldBackups);
-            if (iInstallationType != InstallationType.Install)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupRoot = OmniaAcyclicaAdapter_BackupResources(iInstallationType);
 
@@ -739,7 +739,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaAcyclicaAdapter_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.Install)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strProductCurrentDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.LastProductUpdateDate = strProductCurrentDate;

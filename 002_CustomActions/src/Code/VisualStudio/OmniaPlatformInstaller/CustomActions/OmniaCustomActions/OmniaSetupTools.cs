@@ -176,7 +176,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType curInstallationType = GetInstallationType(bDebugMode);
 
             // If update do backup 
-            if (curInstallationType != InstallationType.NewInstall)
+            if (curInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // ************* Start Backup 
                 string sBackupDir = OmniaWIMTransactionAggregator_BackupResources(curInstallationType);
@@ -203,7 +203,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType curInstallationType = GetInstallationType(bNewInstall);
 
             // If update do backup 
-            if (curInstallationType != InstallationType.NewInstall)
+            if (curInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Set Last Update Date 
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -559,7 +559,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType curInstallationType = GetInstallationType(bDebugMode);
 
             // If update do backup 
-            if (curInstallationType != InstallationType.NewInstall)
+            if (curInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // ************* Start Backup 
                 string sBackupDir = OmniaPublicTransportPriority_BackupResources(curInstallationType);
@@ -586,7 +586,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType curInstallationType = GetInstallationType(bNewInstall);
 
             // If update do backup 
-            if (curInstallationType != InstallationType.NewInstall)
+            if (curInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Set Last Update Date 
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -923,7 +923,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType curInstallationType = GetInstallationType(bDebugMode);
 
             // If update do backup 
-            if (curInstallationType != InstallationType.NewInstall)
+            if (curInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // ************* Start Backup 
                 string sBackupDir = OmniaMKTTParkAdapter_BackupResources(curInstallationType);
@@ -950,7 +950,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             InstallationType curInstallationType = GetInstallationType(bNewInstall);
 
             // If update do backup 
-            if (curInstallationType != InstallationType.NewInstall)
+            if (curInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Set Last Update Date 
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");

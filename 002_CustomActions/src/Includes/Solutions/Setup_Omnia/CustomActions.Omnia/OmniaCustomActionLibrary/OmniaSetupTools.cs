@@ -209,7 +209,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             catch (Exception exc)
             {
                 bRes = false;
-                SetErrorInfo(Elvovia.Setup.ClassLibraries.CustomActions.SetupTools.ERROR_CODE.ERROR_COPY_FILE, exc, sFilePath);
+                SetErrorInfo(ERROR_WRITE_FILE_HOSTS, exc, sFilePath);
                 Log(LastErrorCodePrefixString);
             }
             return bRes;

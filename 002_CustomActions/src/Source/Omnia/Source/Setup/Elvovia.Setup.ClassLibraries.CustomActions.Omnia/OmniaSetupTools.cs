@@ -230,7 +230,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             InstallationType iInstallationType = GetInstallationType(bOmniaServerInfoBackupNotNeeded); ;
 
-            if (iInstallationType != InstallationType.INSTALLATION_TYPE_NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {                
                 string strBackupDir = GetBackupDir(iInstallationType);
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
@@ -272,7 +272,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaServerSetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.INSTALLATION_TYPE_NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
@@ -297,9 +297,30 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             OmniaServerStopService();
 
             // OmniaServer
-            UnregisterOmniaServerService("OmniaServer", strInstallerDir);     
+            UnregisterService("OmniaServer", strInstallerDir);     
         
             return;
+        }
+
+        /// <summary>
+        /// Stop service(s)
+        /// </summary>
+        private void OmniaServerStopService()
+        {
+            Log(string.Format("OmniaServer stop services"));
+
+            // OmniaServer
+            WinServiceManager wsmOmniaServer = new WinServiceManager("OmniaServer");
+            try
+            {
+                // false also if not installed or already stopped: error only if the stop failed
+                if (!wsmOmniaServer.StopServiceWithCheck(30000/*30 sec.*/) && wsmOmniaServer.LastErrorCode != NO_ERROR)
+                    Log(wsmOmniaServer.LastErrorCodePrefixString);
+            }
+            catch (Exception ex)
+            {
+                Log(string.Format("###ERROR: OmniaServer stop services - Error Details: {0}", ex.Message));
+            }
         }
 
         /// <summary>
@@ -618,7 +639,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                         
             InstallationType iInstallationType = GetInstallationType(bOmniaCoreInfoBackupNotNeeded);
 
-            if (iInstallationType != InstallationType.INSTALLATION_TYPE_NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {                
                 string strBackupDir = OmniaCoreManagers_BackupResources(iInstallationType);
 
@@ -645,7 +666,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaCoreManagers_SetUpdateInfo(bool bNewInstall)
         {
             InstallationType iInstallationType = GetInstallationType(bNewInstall);
-            if (iInstallationType != InstallationType.INSTALLATION_TYPE_NEW)
+            if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 OSP.LastProductUpdateDate = _dtStartOperation.ToString("dd/MM/yyyy HH:mm:ss");
                 OSP.SetLastProductUpdateInRegistry();
