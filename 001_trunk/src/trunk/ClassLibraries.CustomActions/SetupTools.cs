@@ -88,19 +88,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
         // encoding del file: quella del BOM, altrimenti UTF-8 senza BOM se valido, altrimenti Latin-1 (byte invariati)
         private static Encoding GetFileEncoding(string strFilePath)
         {
-            byte[] bytes = File.ReadAllBytes(strFilePath);
-            if (bytes.Length >= 3 && bytes[0] == 0xEF && bytes[1] == 0xBB && bytes[2] == 0xBF) return new UTF8Encoding(true);
-            if (bytes.Length >= 2 && bytes[0] == 0xFF && bytes[1] == 0xFE) return Encoding.Unicode;
-            if (bytes.Length >= 2 && bytes[0] == 0xFE && bytes[1] == 0xFF) return Encoding.BigEndianUnicode;
-            try
-            {
-                new UTF8Encoding(false, true).GetString(bytes);
-                return new UTF8Encoding(false);
-            }
-            catch (DecoderFallbackException)
-            {
-                return Encoding.GetEncoding(28591);
-            }
+            Encoding encoding;
+            FileDataCompareResultsBase.ReadText(strFilePath, out encoding);
+            return encoding;
         }
 
         public void CopyDirectory(string strSourceDir, string strDestDir)
