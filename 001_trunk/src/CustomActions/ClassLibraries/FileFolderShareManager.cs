@@ -15,20 +15,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
 
         private bool RunNetShare(string strArguments, int iError, string strInfo)
         {
-            string strOutput = string.Empty;
-            try
+            string strOutput;
+            Log(string.Format("net share {0}", strArguments));
+            if (SetupTools.RunWindowsTool("net", "share " + strArguments, out strOutput))
             {
-                Log(string.Format("net share {0}", strArguments));
-                if (SetupTools.RunWindowsTool("net", "share " + strArguments, ref strOutput))
-                {
-                    return true;
-                }
-                SetErrorInfo(iError, string.Format("{0} - {1}", strInfo, strOutput.Trim()));
+                return true;
             }
-            catch (Exception ex)
-            {
-                SetErrorInfo(iError, ex, strInfo);
-            }
+            SetErrorInfo(iError, string.Format("{0} - {1}", strInfo, strOutput));
             Log(LastErrorCodePrefixString);
             return false;
         }

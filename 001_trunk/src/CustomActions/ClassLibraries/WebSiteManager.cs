@@ -22,20 +22,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
 
         private bool RunAppCmd(string strArguments, int iError, string strInfo)
         {
-            string strOutput = string.Empty;
-            try
+            string strOutput;
+            Log(string.Format("IIS: appcmd {0}", strArguments));
+            if (SetupTools.RunWindowsTool(AppCmd, strArguments, out strOutput))
             {
-                Log(string.Format("IIS: appcmd {0}", strArguments));
-                if (SetupTools.RunWindowsTool(AppCmd, strArguments, ref strOutput))
-                {
-                    return true;
-                }
-                SetErrorInfo(iError, string.Format("{0} - {1}", strInfo, strOutput.Trim()));
+                return true;
             }
-            catch (Exception ex)
-            {
-                SetErrorInfo(iError, ex, strInfo);
-            }
+            SetErrorInfo(iError, string.Format("{0} - {1}", strInfo, strOutput));
             Log(LastErrorCodePrefixString);
             FireNotifyGuiEvent("websitemanager", "error", LastErrorCodePrefixString, "Error");
             return false;
@@ -66,20 +59,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
         // Usa il binding http esistente sulla porta o lo aggiunge al Default Web Site
         public void DefaultSiteUseExistingOrAddBindingPort(int iPort)
         {
-            string strOutput = string.Empty;
+            string strOutput;
             string strBinding = string.Format("*:{0}:", iPort);
-            try
+            if (SetupTools.RunWindowsTool(AppCmd, string.Format("list site \"{0}\" /text:bindings", DEFAULT_WEB_SITE), out strOutput)
+                && strOutput.Contains(strBinding))
             {
-                SetupTools.RunWindowsTool(AppCmd, string.Format("list site \"{0}\" /text:bindings", DEFAULT_WEB_SITE), ref strOutput);
-                if (strOutput.Contains(strBinding))
-                {
-                    Log(string.Format("IIS: binding {0} already present", strBinding));
-                    return;
-                }
-            }
-            catch (Exception)
-            {
-                // appcmd non disponibile: l'errore lo riporta RunAppCmd
+                Log(string.Format("IIS: binding {0} already present", strBinding));
+                return;
             }
             string strProtocol = iPort == 443 ? "https" : "http";
             RunAppCmd(string.Format("set site \"{0}\" /+bindings.[protocol='{1}',bindingInformation='{2}']", DEFAULT_WEB_SITE, strProtocol, strBinding),

@@ -362,39 +362,41 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
 
         #region Windows host: accounts, network drives, DSN, database
 
-        // Esegue un tool a riga di comando di Windows (net, appcmd, odbcconf): true se exit code 0
-        internal static bool RunWindowsTool(string strFileName, string strArguments, ref string strOutput)
+        // Esegue un tool a riga di comando di Windows (net, appcmd, odbcconf): true se exit code 0,
+        // altrimenti strOutput e' l'output del tool o l'errore di avvio
+        internal static bool RunWindowsTool(string strFileName, string strArguments, out string strOutput)
         {
-            using (Process process = new Process())
+            try
             {
-                process.StartInfo.FileName = strFileName;
-                process.StartInfo.Arguments = strArguments;
-                process.StartInfo.UseShellExecute = false;
-                process.StartInfo.CreateNoWindow = true;
-                process.StartInfo.RedirectStandardOutput = true;
-                process.StartInfo.RedirectStandardError = true;
-                process.Start();
-                strOutput = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return process.ExitCode == 0;
+                using (Process process = new Process())
+                {
+                    process.StartInfo.FileName = strFileName;
+                    process.StartInfo.Arguments = strArguments;
+                    process.StartInfo.UseShellExecute = false;
+                    process.StartInfo.CreateNoWindow = true;
+                    process.StartInfo.RedirectStandardOutput = true;
+                    process.StartInfo.RedirectStandardError = true;
+                    process.Start();
+                    strOutput = (process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd()).Trim();
+                    process.WaitForExit();
+                    return process.ExitCode == 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                strOutput = string.Format("{0}: {1}", strFileName, ex.Message);
+                return false;
             }
         }
 
         private bool RunWindowsTool(string strFileName, string strArguments, int iError, string strInfo)
         {
-            string strOutput = string.Empty;
-            try
+            string strOutput;
+            if (RunWindowsTool(strFileName, strArguments, out strOutput))
             {
-                if (RunWindowsTool(strFileName, strArguments, ref strOutput))
-                {
-                    return true;
-                }
-                SetErrorInfo(iError, string.Format("{0} - {1}", strInfo, strOutput.Trim()));
+                return true;
             }
-            catch (Exception ex)
-            {
-                SetErrorInfo(iError, ex, strInfo);
-            }
+            SetErrorInfo(iError, string.Format("{0} - {1}", strInfo, strOutput));
             Log(LastErrorCodePrefixString);
             return false;
         }
