@@ -388,8 +388,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     
                     //Move file trace dentro la cartella di backup
-                    string strSourceDir = OSP.TargetDir + "Installer\\OmniaSetupSurvisionAdapterCustomActions";
-                    string strSearchPattern = string.Format("*_{0}", MS_SURA_ADAPTER_SETUP_PRODUCT_LOG);
+                    string strSourceDir = OSP.TargetDir + "Installer\\OmniaSetupInstationAdapterCustomActions";
+                    string strSearchPattern = string.Format("*_{0}", MS_IA_ADAPTER_SETUP_PRODUCT_LOG);
 
                     base.MoveFileTypeFromDirectory(strSourceDir, strTargetDir, strSearchPattern, true);
                 }
