@@ -568,8 +568,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 if(!bDebugMode)
                 {     
                     // Move to Backup directory
-                    string sLogSource = OSP.TargetDir + @"Installer\OmniaSetupDataSyncCustomActions";
-                    string sLogFileWithPattern = string.Format(@"*_{0}", MS_DATA_SYNC_SETUP_PRODUCT_LOG);
+                    string sLogSource = OSP.TargetDir + @"Installer\OmniaSetupPublicTransportPriorityCustomActions";
+                    string sLogFileWithPattern = string.Format(@"*_{0}", MS_PUBLIC_MTP_SETUP_PRODUCT_LOG);
                     base.MoveFileTypeFromDirectory(sLogSource, sBackupDir, sLogFileWithPattern, true);
                 }
             }
