@@ -61,17 +61,6 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             Log("Update actions");
 
-            // OPERAZIONI PROPEDEUTICHE SULLA DIRECTORY DI DESTINAZIONE
-
-            string iniTargetDirUTCI = OSP.TargetDir + @"Microservices\Core\UTCInterface";
-
-            if (Directory.Exists(iniTargetDirUTCI))
-            {
-                string strTheInstallerFolder = OSP.TargetDir + "Installer";
-                UnregisterService("UTCInterface", strTheInstallerFolder);
-                DeletePathRecursively(iniTargetDirUTCI, true);
-            }
-
             // RECUPERA LA DIRECTORY DI BACKUP DAL CAMPO CHIAVE DEL REGISTRO 
             // NEL QUALE VERRA' INSERITA LA BACKUPDIR COME SOTTOCAMPO
 

@@ -555,8 +555,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 // Sposto il file di log all'interno della cartella del backup
                 if (!bCreateBackup)
                 {
-                    string strSourceDir = OSP.TargetDir + @"Installer\OmniaSetupElectronicSignsCustomActions";
-                    string filter = string.Format("*_{0}", MS_ELEC_SIGNS_SETUP_PRODUCT_LOG);
+                    string strSourceDir = OSP.TargetDir + @"Installer\OmniaSetupTravelTimeCustomActions";
+                    string filter = string.Format("*_{0}", MS_TT_SETUP_PRODUCT_LOG);
                     MoveFileTypeFromDirectory(strSourceDir, strBackupPath, filter, true);
                 }
             }
@@ -990,7 +990,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 // Sposto il file di log all'interno della cartella del backup
                 if (!bCreateBackup)
                 {
-                    string strSourceDir = OSP.TargetDir + @"Installer\" + MS_SNAPS_ADAPTER_SETUP_PRODUCT_LOG;
+                    string strSourceDir = OSP.TargetDir + @"Installer\OmniaSetupSNAPSAdapterCustomActions";
                     string filter = string.Format("*_{0}", MS_SNAPS_ADAPTER_SETUP_PRODUCT_LOG);
                     MoveFileTypeFromDirectory(strSourceDir, strBackupPath, filter, true);
                 }

@@ -86,8 +86,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 if (!bNewInstall)
                 {
                     //Move file trace dentro la cartella di backup
-                    string strSourceDir = OSP.TargetDir + "Installer\\OmniaSetupIVRIDispatcherAdapterCustomActions";
-                    string strSearchPattern = string.Format("*_{0}", MS_IVRID_ADAPTER_SETUP_PRODUCT_LOG);
+                    string strSourceDir = OSP.TargetDir + "Installer\\OmniaSetupRtmsAdapterCustomActions";
+                    string strSearchPattern = string.Format("*_{0}", MS_RTMS_ADAPTER_SETUP_PRODUCT_LOG);
 
                     base.MoveFileTypeFromDirectory(strSourceDir, strTargetDir, strSearchPattern, true);
                 }

@@ -305,20 +305,6 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             base.Log(@"Update actions");
 
-            // Microservice Omnia paths 
-            string sMsDir = OSP.TargetDir + @"Microservices\Core\WIMTransactionAggregator";
-
-            // Check if Microservice folder exists 
-            if (Directory.Exists(sMsDir))
-            {
-                // Unregister WIndows Service 
-                string sInstallerPath = OSP.TargetDir + @"Installer";
-                base.UnregisterService("WIMTransactionAggregator", sInstallerPath);
-
-                // Delete path of arget Microservice 
-                base.DeletePathRecursively(sMsDir, true);              
-            }
-
             // Check Backup directory for Upgrade actions 
             bool bOk = OSP.GetBackupDirFromRegistry();
             if(bOk)
