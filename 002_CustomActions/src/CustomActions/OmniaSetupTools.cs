@@ -235,6 +235,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             //---------------------------------------------------------------------------------
             UnregisterService("AssetManager", installer);
             UnregisterService("LockManager", installer);
+            UnregisterService("OfflineManager", installer);
         }
 
         private void OmniaDataSync_RegisterWinServices()

@@ -254,8 +254,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 				// Uninstall , sposta i file CommitLog e RollbackLog nella cartella di Backup
 				if (!bIgnoreAppPool)
 				{
-					string strLogFileDir = OSP.TargetDir + "Installer\\OmniaSetupDataSyncCustomActions";
-					string strLogFile = String.Format("*_{0}", MS_DATA_SYNC_SETUP_PRODUCT_LOG);
+					string strLogFileDir = OSP.TargetDir + "Installer\\OmniaSetupCCAMMessageGeneratorCustomActions";
+					string strLogFile = String.Format("*_{0}", MS_CCAM_MG_SETUP_PRODUCT_LOG);
 					MoveFileTypeFromDirectory(strLogFileDir, strBackupDir, strLogFile, true);
 				}
 			}
