@@ -498,7 +498,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             else
             {
                 bResult = false;
-                Log(string.Format("###ERROR: Wrong references inserted for Database Server ({0})", OSP.AppServerIP));
+                Log(string.Format("###ERROR: Wrong references inserted for Database Server ({0})", OSP.DBServerName));
             }
 
             // breakpoint for install valid and is not custom mode
@@ -803,6 +803,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string strOmniaDir_WinApps_OmniaDbBuilder = strOmniaDir_WinApps + @"\OmniaDbBuilder";
 
             string strOmniaDir_WinApps_MisticDbBuilder = strOmniaDir_WinApps + @"\MisticDbBuilder";
+
+            this.DeletePathRecursively(strOmniaDir_WinApps_OmniaDbBuilder, true);
+            this.DeletePathRecursively(strOmniaDir_WinApps_MisticDbBuilder, true);
         }
 
         public void DbMachineUninstallActions()

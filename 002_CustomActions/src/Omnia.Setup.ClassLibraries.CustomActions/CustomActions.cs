@@ -123,7 +123,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                         //DataBase Server Name and IP
                         ReplaceInFile(path, this.DEFAULT_DB_SERVER_NAME, this.OSP.DBServerName);
-                        if (!string.IsNullOrEmpty(this.OSP.SqlServerInstanceName))
+                        if (string.IsNullOrEmpty(this.OSP.SqlServerInstanceName))
                             {
                             ReplaceInFile(path, this.DEFAULT_DB_SERVER_IP + @"\\" + this.DEFAULT_DB_INSTANCE, this.OSP.DBServerIP);
                             }
@@ -830,7 +830,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                         //DataBase Server Name and IP
                         ReplaceInFile(path, this.DEFAULT_DB_SERVER_NAME, this.OSP.DBServerName);
-                        if (!string.IsNullOrEmpty(this.OSP.SqlServerInstanceName))
+                        if (string.IsNullOrEmpty(this.OSP.SqlServerInstanceName))
                             {
                             ReplaceInFile(path, this.DEFAULT_DB_SERVER_IP + @"\\" + this.DEFAULT_DB_INSTANCE, this.OSP.DBServerIP);
                             }

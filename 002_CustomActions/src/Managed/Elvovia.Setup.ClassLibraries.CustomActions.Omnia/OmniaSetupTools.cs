@@ -704,7 +704,6 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 
                 String strLog = "VideoStorage directory set to: " + strMediaDownloadDest;
                 Log(strLog);
-                OSP.SetStorageDirInRegistry(OSP.StorageDir);
             }
             catch (Exception ex)
             {
@@ -713,6 +712,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             }
 
             OSP.StorageDir = strMediaDownloadDest;
+            OSP.SetStorageDirInRegistry(OSP.StorageDir);
 
             CopyDirectory(strMediaDownloadOrig, strMediaDownloadDest);
             OmniaUnregisterAppPoolMediaDownload();

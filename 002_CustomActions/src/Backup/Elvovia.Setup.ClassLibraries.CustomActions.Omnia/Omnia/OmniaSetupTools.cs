@@ -643,7 +643,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             else
             {
                 isOK = false;
-                Log(string.Format("###ERROR: Wrong Hostname: {0} and IP Address: {1} inserted for Application Server", OSP.AppServerName, OSP.AppServerIP));
+                Log(string.Format("###ERROR: Wrong Hostname: {0} and IP Address: {1} inserted for Application Server", OSP.WebServerName, OSP.WebServerIP));
             }
 
             if (bShowMessageAndThrowException && !isOK)
@@ -664,7 +664,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             else
             {
                 isOK = false;
-                Log(string.Format("###ERROR: Wrong references inserted for Database Server ({0})", OSP.AppServerIP));
+                Log(string.Format("###ERROR: Wrong references inserted for Database Server ({0})", OSP.DBServerName));
             }
             if (bShowMessageAndThrowException && !isOK)
             {

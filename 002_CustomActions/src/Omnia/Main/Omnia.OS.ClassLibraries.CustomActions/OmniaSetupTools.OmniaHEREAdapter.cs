@@ -680,7 +680,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             if (File.Exists(strWCMServiceExe))
             {
                 RegisterServiceAndStart("Omnia WCM Service", "Omnia WCM Service", "Omnia Web Communication Service", strWCMServiceExe);
-                RegisterService_SetRecoveryOptionsDefault("OmniaWCMService");
+                RegisterService_SetRecoveryOptionsDefault("Omnia WCM Service");
             }
 
         }

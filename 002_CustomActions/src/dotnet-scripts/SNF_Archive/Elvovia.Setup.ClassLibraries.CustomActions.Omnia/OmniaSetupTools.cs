@@ -588,7 +588,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             bool bNewInstall = OSP.GetBackupDirFromRegistry();
 
-            if (!bNewInstall)
+            if (bNewInstall)
             {
                 if (OSP.BackupDir.Trim() != String.Empty)
                 {

@@ -272,7 +272,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
                 bRes = false;
                 Log(String.Format("###ERROR: Wrong references inserted for Database Server ({0})", 
-                                  OSP.AppServerIP));
+                                  OSP.DBServerName));
             }
             if ( bShowMessageAndThrowException && !bRes )
             {
@@ -298,7 +298,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
                 bRes = false;
                 Log(String.Format("###ERROR: Wrong references inserted for Web Server ({0})",
-                                  OSP.AppServerIP));
+                                  OSP.WebServerName));
             }
             if ( bShowMessageAndThrowException && !bRes )
             {
@@ -397,7 +397,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 if ( !bNewInstall )
                 {
                     string strDirRootSetupFileLog = OSP.TargetDir + "Installer\\" + UTO_CUSTOM_ACTIONS_DIRECTORY;
-                    string pattern = string.Format("*_{0}", APP_SETUP_PRODUCT_LOG);
+                    string pattern = string.Format("*_{0}", UTO_SETUP_PRODUCT_LOG);
                     MoveFileTypeFromDirectory(strDirRootSetupFileLog, strDirRootBackup, pattern,true);
                 }
             }
