@@ -40,7 +40,10 @@ namespace Elvovia.Setup.ClassLibraries.FileConfigParser
 
         protected override void Notify(string strLog)
         {
-            NotifyLogEvent?.Invoke(this, new NotifyConfigLogEventArgs(strLog));
+            if (NotifyLogEvent != null)
+            {
+                NotifyLogEvent(this, new NotifyConfigLogEventArgs(strLog));
+            }
         }
 
         protected override object ReadSettings(string strFile, List<Setting> settings)
@@ -108,8 +111,6 @@ namespace Elvovia.Setup.ClassLibraries.FileConfigParser
                 {
                     strValue = node.InnerText;
                 }
-                _strParam = strParam;
-                _strValue = strValue;
                 return true;
             }
             catch (Exception)
@@ -138,9 +139,6 @@ namespace Elvovia.Setup.ClassLibraries.FileConfigParser
                 node.InnerText = strValue;
             }
             ConfigXmlFile.Save(document, strFile);
-
-            _strParam = strParam;
-            _strValue = strValue;
         }
     }
 

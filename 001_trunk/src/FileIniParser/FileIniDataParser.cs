@@ -83,7 +83,10 @@ namespace Elvovia.Setup.ClassLibraries.FileIniParser
 
         protected override void Notify(string strLog)
         {
-            NotifyLogEvent?.Invoke(this, new NotifyIniLogEventArgs(strLog));
+            if (NotifyLogEvent != null)
+            {
+                NotifyLogEvent(this, new NotifyIniLogEventArgs(strLog));
+            }
         }
 
         protected override object ReadSettings(string strFile, List<Setting> settings)

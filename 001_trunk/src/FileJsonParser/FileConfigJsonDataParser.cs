@@ -50,7 +50,10 @@ namespace Elvovia.Setup.ClassLibraries.FileJsonParser
 
         protected override void Notify(string strLog)
         {
-            NotifyLogEvent?.Invoke(this, new NotifyConfigJsonLogEventArgs(strLog));
+            if (NotifyLogEvent != null)
+            {
+                NotifyLogEvent(this, new NotifyConfigJsonLogEventArgs(strLog));
+            }
         }
 
         protected override object ReadSettings(string strFile, List<Setting> settings)

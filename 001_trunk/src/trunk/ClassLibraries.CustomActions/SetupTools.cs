@@ -71,8 +71,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
         {
             try
             {
-                Encoding encoding = GetFileEncoding(strFilePath);
-                string strContent = File.ReadAllText(strFilePath, encoding);
+                Encoding encoding;
+                string strContent = FileDataCompareResultsBase.ReadText(strFilePath, out encoding);
                 if (strContent.Contains(strSearch))
                 {
                     File.WriteAllText(strFilePath, strContent.Replace(strSearch, strReplace ?? string.Empty), encoding);
@@ -83,14 +83,6 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
                 SetErrorInfo(ERROR_REPLACE_IN_FILE, ex, string.Format("File: {0} Search: {1}", strFilePath, strSearch));
                 Log(LastErrorCodePrefixString);
             }
-        }
-
-        // encoding del file: quella del BOM, altrimenti UTF-8 senza BOM se valido, altrimenti Latin-1 (byte invariati)
-        private static Encoding GetFileEncoding(string strFilePath)
-        {
-            Encoding encoding;
-            FileDataCompareResultsBase.ReadText(strFilePath, out encoding);
-            return encoding;
         }
 
         public void CopyDirectory(string strSourceDir, string strDestDir)
