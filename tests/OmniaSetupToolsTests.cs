@@ -160,18 +160,18 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Tests
         public void ClassicProduct_RestoresIniAndConfigAndSetsConfigKey()
         {
             OmniaSetupTools tools = StoreParametersAndInit();
-            string strBackupDir = Path.Combine(_root, "bkp");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\" + _subkey))
-                key.SetValue(BACKUP_CODE, strBackupDir);
             Write(@"Global\Ini\FlashManager.ini", "[Flash]\r\nA=1\r\n");
+            Write(@"Apps\Utopia.ini", "[Server]\r\nPort=2000\r\nOldKey=old\r\n");
+            Write(@"Apps\Utopia.exe.config", "<configuration><appSettings><add key=\"Mode\" value=\"tuned\" /></appSettings>"
+                                            + "<connectionStrings><add name=\"Db\" connectionString=\"old\" /></connectionStrings></configuration>");
+
+            tools.UtopiaAppServerBackupResources(tools.GetInstallationType(true));
+
+            // the new version's files are laid down, then committed
             Write(@"Apps\Utopia.ini", "[Server]\r\nPort=1000\r\nNewKey=new\r\n");
-            Write(@"bkp\Apps\Utopia.ini", "[Server]\r\nPort=2000\r\nOldKey=old\r\n");
             Write(@"Apps\Utopia.exe.config", "<configuration><appSettings><add key=\"Mode\" value=\"default\" /><add key=\"Fresh\" value=\"1\" /></appSettings>"
                                             + "<connectionStrings><add name=\"Db\" connectionString=\"new\" /></connectionStrings></configuration>");
-            Write(@"bkp\Apps\Utopia.exe.config", "<configuration><appSettings><add key=\"Mode\" value=\"tuned\" /></appSettings>"
-                                                + "<connectionStrings><add name=\"Db\" connectionString=\"old\" /></connectionStrings></configuration>");
-
-            tools.UtopiaAppServerUpdateActions();
+            tools.UtopiaAppServerCommitActions();
 
             Assert.True(File.Exists(Target(@"Global\Ini\FlashManagerDEFAULT.ini")));
             string strIni = File.ReadAllText(Target(@"Apps\Utopia.ini"));

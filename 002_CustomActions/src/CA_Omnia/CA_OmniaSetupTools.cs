@@ -154,6 +154,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 // Faccio il map dello share tramite Net Use
                 UtopiaAppServerMapSharedDrive(DEFAULT_TARGET_DRIVE_UTOPIA_SHARE_NAME_DATA, OSP.AppServerDriveMapData);
             }
+
+            UtopiaAppServerUpdateActions();
         }
 
 

@@ -648,7 +648,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             if (bShowMessageAndThrowException && !isOK)
             {
-                string strMessage = string.Format(MSG_IP_ADDRESS_BLOCK_3, OSP.AppServerName, OSP.AppServerIP);
+                string strMessage = string.Format(MSG_IP_ADDRESS_BLOCK_3, OSP.WebServerName, OSP.WebServerIP);
                 MessageBox.Show(strMessage, "Warning", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                 throw new InstallException(strMessage);
             }

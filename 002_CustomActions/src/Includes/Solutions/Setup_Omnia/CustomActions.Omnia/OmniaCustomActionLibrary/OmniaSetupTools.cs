@@ -329,6 +329,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string strResourceIni = strDirRoot + @"Global\Ini";
             string strResourceTcp = strDirRoot + @"Global\Tcp";
             string strDatiLancio  = strDirRoot + @"DatiUtente\Lancio";
+            string strApps        = strDirRoot + @"Apps";
 
             GetDimAndStep(strResourceExe, ref lDim, ref iStep);
             GetDimAndStep(strResourceDll, ref lDim, ref iStep);
@@ -336,6 +337,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             GetDimAndStep(strResourceTcp, ref lDim, ref iStep);
 
             GetDimAndStep(strDatiLancio, ref lDim, ref iStep);
+            GetDimAndStep(strApps, ref lDim, ref iStep);
         }
 
         // This method will be used only by the Omnia Application Server
@@ -367,6 +369,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string strDatiLancio = strDirRoot + @"DatiUtente\Lancio";
             string strDatiLancioBackup = strDirRootBackup + @"\DatiUtente\Lancio";
 
+            string strApps = strDirRoot + @"Apps";
+            string strAppsBackup = strDirRootBackup + @"\Apps";
+
             CopyDirectory(strResourceExe, strResourceExeBackup);
             FireProgressBarEvent("progress_bar", "AppServerBackupResources", -1, -1);
 
@@ -380,6 +385,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             FireProgressBarEvent("progress_bar", "AppServerBackupResources", -1, -1);
 
             CopyDirectory(strDatiLancio, strDatiLancioBackup);
+            FireProgressBarEvent("progress_bar", "AppServerBackupResources", -1, -1);
+
+            CopyDirectory(strApps, strAppsBackup);
             FireProgressBarEvent("progress_bar", "AppServerBackupResources", -1, -1);
 
             return strDirRootBackup;
