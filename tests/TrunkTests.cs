@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.ServiceProcess;
+using System.Threading;
 using Elvovia.Setup.ClassLibraries.CustomActions;
 using Xunit;
 
@@ -73,7 +75,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Tests
         public void CFileIni_WritesAndReadsThroughTheKernel32StandIn()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ini");
-            File.WriteAllText(file, "[Main]\r\nName = old\r\n\r\n[Other]\r\nX=1\r\n");
+            File.WriteAllText(file, "[Main]\r\nName = old\r\n\r\n[Other]\r\nX=1\r\nRatio=1.5\r\n");
             try
             {
                 var ini = new CFileIni(file);
@@ -88,7 +90,11 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Tests
                 Assert.Equal("dflt", ini.IniReadValueString("Main", "Missing", "dflt"));
                 Assert.Equal(7, ini.IniReadValueInt("NoSection", "Count", 7));
                 Assert.True(ini.IniReadValueBool("Main", "Missing", true));
-                Assert.Equal("[Main]\r\nName=new\r\nCount=42\r\n\r\n[Other]\r\nX=1\r\n[Flags]\r\nOn=1\r\n", File.ReadAllText(file));
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                try { Assert.Equal(1.5f, ini.IniReadValueFloat("Other", "Ratio", -1f)); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+                Assert.Equal("[Main]\r\nName=new\r\nCount=42\r\n\r\n[Other]\r\nX=1\r\nRatio=1.5\r\n[Flags]\r\nOn=1\r\n", File.ReadAllText(file));
             }
             finally { File.Delete(file); }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace Elvovia.Setup.ClassLibraries.CustomActions
@@ -106,8 +107,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
             {
                 try
                 {
-                    string strReturnValue = temp.ToString().Replace(".", ",");
-                    fReturnValue = (float)Convert.ToDouble(strReturnValue);
+                    string strReturnValue = temp.ToString().Replace(",", ".");
+                    fReturnValue = (float)Convert.ToDouble(strReturnValue, CultureInfo.InvariantCulture);
                 }
                 catch (Exception err)
                 {
