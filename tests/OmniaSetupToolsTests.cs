@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -237,6 +238,33 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Tests
         }
 
         [Fact]
+        public void Database_NoServer_UpdateAndSelectReportFailure()
+        {
+            OmniaSetupTools tools = NewTools();
+            object result = "previous";
+            Assert.False(tools.UpdateDatabase("OmniaDB", "UPDATE T SET A = 1", "user", "pwd"));
+            Assert.False(tools.SelectDatabaseExecuteScalar("OmniaDB", "SELECT A FROM T", "user", "pwd", true, ref result));
+            Assert.Equal("previous", result);
+        }
+
+        [Fact]
+        public void UtopiaAppServerLocalAccount_PasswordFromSetupParameters()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\" + _subkey))
+                key.SetValue("AppServerUserPassword", "Typed-Pw-1");
+            OmniaSetupTools tools = StoreParametersAndInit();
+            // Windows' net tool, here a script that records its arguments
+            Write(@"bin\net", "#!/bin/sh\necho \"$*\" >> " + Target("net.calls") + "\n");
+            Process.Start("chmod", "+x " + Target(@"bin\net")).WaitForExit();
+            string strPath = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Target("bin") + ":" + strPath);
+            try { tools.UtopiaAppServerCreateLocalAccountAndAddAccessRules(); }
+            finally { Environment.SetEnvironmentVariable("PATH", strPath); }
+
+            Assert.StartsWith("user omniauser Typed-Pw-1 /add", File.ReadAllText(Target("net.calls")));
+        }
+
+        [Fact]
         public void NetworkChecks_KnowThisMachine()
         {
             OmniaSetupTools tools = StoreParametersAndInit();
@@ -254,6 +282,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Tests
 
             Assert.False(tools.OmniaSetupOmniaServerCheckUnzip(false));
             Assert.Contains("###ERROR: Unzip file failed", LogText);
+
+            Write(@"Microservices\Core\AlarmManager.zip", "not a zip");
+            Assert.False(tools.OmniaCoreManagers_CheckUnzip(false));
         }
     }
 }

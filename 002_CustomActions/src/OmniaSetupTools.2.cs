@@ -133,7 +133,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(currZipFile))
                     {
-                        UnZipFiles(currZipFile, Path.GetDirectoryName(currZipFile), null, false);
+                        if (!UnZipFiles(currZipFile, Path.GetDirectoryName(currZipFile), null, false))
+                        {
+                            retVal = false;
+                        }
                     }
                 }
             }
@@ -406,7 +409,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(currZipFile))
                     {
-                        UnZipFiles(currZipFile, Path.GetDirectoryName(currZipFile), null, false);
+                        if (!UnZipFiles(currZipFile, Path.GetDirectoryName(currZipFile), null, false))
+                        {
+                            retVal = false;
+                        }
                     }
                 }
             }
@@ -675,7 +681,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(currZipFile))
                     {
-                        UnZipFiles(currZipFile, Path.GetDirectoryName(currZipFile), null, false);
+                        if (!UnZipFiles(currZipFile, Path.GetDirectoryName(currZipFile), null, false))
+                        {
+                            retVal = false;
+                        }
                     }
                 }
             }

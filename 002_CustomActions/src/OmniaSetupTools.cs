@@ -199,7 +199,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFileMicroserivices))
                     {
-                        UnZipFiles(strFileMicroserivices, Path.GetDirectoryName(strFileMicroserivices), null, false);
+                        if (!UnZipFiles(strFileMicroserivices, Path.GetDirectoryName(strFileMicroserivices), null, false))
+                        {
+                            bResult = false;
+                        }
                     }
                 }
             }
@@ -833,7 +836,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFileMicroserivices))
                     {
-                        UnZipFiles(strFileMicroserivices, Path.GetDirectoryName(strFileMicroserivices), null, false);
+                        if (!UnZipFiles(strFileMicroserivices, Path.GetDirectoryName(strFileMicroserivices), null, false))
+                        {
+                            bResult = false;
+                        }
                     }
                 }
             }

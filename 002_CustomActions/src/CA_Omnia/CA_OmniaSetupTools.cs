@@ -480,7 +480,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(servSrc))
                     {
-                        UnZipFiles(servSrc, Path.GetDirectoryName(servSrc), null, false);
+                        if (!UnZipFiles(servSrc, Path.GetDirectoryName(servSrc), null, false))
+                        {
+                            bResult = false;
+                        }
                     }
                 }
             }
@@ -897,7 +900,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(servSrc))
                     {
-                        UnZipFiles(servSrc, Path.GetDirectoryName(servSrc), null, false);
+                        if (!UnZipFiles(servSrc, Path.GetDirectoryName(servSrc), null, false))
+                        {
+                            bResult = false;
+                        }
                     }
                 }
             }

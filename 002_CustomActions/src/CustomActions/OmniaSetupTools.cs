@@ -135,7 +135,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFile) == true)
                     {
-                        base.UnZipFiles(strFile, Path.GetDirectoryName(strFile));
+                        if (!base.UnZipFiles(strFile, Path.GetDirectoryName(strFile)))
+                        {
+                            res = false;
+                        }
                     }
                 }
             }
@@ -498,7 +501,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFile) == true)
                     {
-                        base.UnZipFiles(strFile, Path.GetDirectoryName(strFile));
+                        if (!base.UnZipFiles(strFile, Path.GetDirectoryName(strFile)))
+                        {
+                            res = false;
+                        }
                     }
                 }
             }
@@ -794,7 +800,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFile) == true)
                     {
-                        base.UnZipFiles(strFile, Path.GetDirectoryName(strFile));
+                        if (!base.UnZipFiles(strFile, Path.GetDirectoryName(strFile)))
+                        {
+                            res = false;
+                        }
                     }
                 }
             }

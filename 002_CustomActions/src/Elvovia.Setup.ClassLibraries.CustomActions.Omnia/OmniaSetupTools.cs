@@ -72,7 +72,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 foreach (string strFile in fileNamesList)
                 {
                     if (File.Exists(strFile) == true)
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false);
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false))
+                        {
+                            bRes = false;
+                        }
                 }
             }
             catch (Exception exc)
@@ -371,7 +374,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 foreach (string strFile in fileNamesList)
                 {
                     if (File.Exists(strFile) == true)
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false);
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false))
+                        {
+                            bRes = false;
+                        }
                 }
             }
             catch (Exception exc)
@@ -685,7 +691,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 foreach (string strFile in fileNamesList)
                 {
                     if (File.Exists(strFile) == true)
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false);
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false))
+                        {
+                            bRes = false;
+                        }
                 }
             }
             catch (Exception exc)

@@ -284,7 +284,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(zipPath) == true)
                         {
                         //Scompatto la versione ZIPpata
-                        UnZipFiles(zipPath, Path.GetDirectoryName(zipPath), null, false);
+                        if (!UnZipFiles(zipPath, Path.GetDirectoryName(zipPath), null, false))
+                        {
+                            rc = false;
+                        }
                         }
                     }
                 }
@@ -606,7 +609,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(zipPath) == true)
                         {
                         //Scompatto la versione ZIPpata
-                        UnZipFiles(zipPath, Path.GetDirectoryName(zipPath), null, false);
+                        if (!UnZipFiles(zipPath, Path.GetDirectoryName(zipPath), null, false))
+                        {
+                            rc = false;
+                        }
                         }
                     }
                 }
@@ -969,7 +975,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(zipPath) == true)
                         {
                         //Scompatto la versione ZIPpata
-                        UnZipFiles(zipPath, Path.GetDirectoryName(zipPath), null, false);
+                        if (!UnZipFiles(zipPath, Path.GetDirectoryName(zipPath), null, false))
+                        {
+                            rc = false;
+                        }
                         }
                     }
                 }

@@ -53,7 +53,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(strServiceName))
                     {
                         // Unzip microservice folder
-                        UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false);
+                        if (!UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false))
+                        {
+                            bRetCode = false;
+                        }
                     }
                 }
             }
@@ -497,7 +500,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(strServiceName))
                     {
                         // Unzip microservice folder
-                        UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false);
+                        if (!UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false))
+                        {
+                            bRetCode = false;
+                        }
                     }
                 }
             }
@@ -938,7 +944,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(strServiceName))
                     {
                         // Unzip microservice folder
-                        UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false);
+                        if (!UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false))
+                        {
+                            bRetCode = false;
+                        }
                     }
                 }
             }

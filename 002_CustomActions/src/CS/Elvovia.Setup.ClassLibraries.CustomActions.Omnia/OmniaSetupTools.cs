@@ -320,7 +320,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        base.UnZipFiles(file, Path.GetDirectoryName(file), null, false);
+                        if (!base.UnZipFiles(file, Path.GetDirectoryName(file), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -645,7 +648,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        base.UnZipFiles(file, Path.GetDirectoryName(file), null, false);
+                        if (!base.UnZipFiles(file, Path.GetDirectoryName(file), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -966,7 +972,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        base.UnZipFiles(file, Path.GetDirectoryName(file), null, false);
+                        if (!base.UnZipFiles(file, Path.GetDirectoryName(file), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }

@@ -193,7 +193,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(strOHFileName))
                     {
                         // Start UNZIP
-                        UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName));
+                        if (!UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName)))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -517,7 +520,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 					if (File.Exists(strOHFileName))
 					{
 						// Start UNZIP
-						UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName));
+						if (!UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName)))
+						{
+						    bRes = false;
+						}
 					}
 				}
 			}
@@ -840,7 +846,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 					if (File.Exists(strOHFileName))
 					{
 						// Start UNZIP
-						UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName));
+						if (!UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName)))
+						{
+						    bRes = false;
+						}
 					}
 				}
 			}

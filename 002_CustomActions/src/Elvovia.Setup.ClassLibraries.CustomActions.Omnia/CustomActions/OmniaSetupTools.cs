@@ -156,7 +156,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strsName))
                     {
-                        base.UnZipFiles(strsName, Path.GetDirectoryName(strsName), null, false);
+                        if (!base.UnZipFiles(strsName, Path.GetDirectoryName(strsName), null, false))
+                        {
+                            bRet = false;
+                        }
                     }
                 }                
             }
@@ -442,7 +445,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strsName))
                     {
-                        base.UnZipFiles(strsName, Path.GetDirectoryName(strsName), null, false);
+                        if (!base.UnZipFiles(strsName, Path.GetDirectoryName(strsName), null, false))
+                        {
+                            bRet = false;
+                        }
                     }
                 }                
             }
@@ -740,7 +746,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strsName))
                     {
-                        base.UnZipFiles(strsName, Path.GetDirectoryName(strsName), null, false);
+                        if (!base.UnZipFiles(strsName, Path.GetDirectoryName(strsName), null, false))
+                        {
+                            bRet = false;
+                        }
                     }
                 }                
             }

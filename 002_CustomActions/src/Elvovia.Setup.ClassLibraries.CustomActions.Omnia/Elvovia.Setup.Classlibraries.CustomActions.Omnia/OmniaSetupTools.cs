@@ -258,7 +258,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(filezip))
                     {
-                        UnZipFiles(filezip, Path.GetDirectoryName(filezip), null, false);
+                        if (!UnZipFiles(filezip, Path.GetDirectoryName(filezip), null, false))
+                        {
+                            bResult = false;
+                        }
                     }
                 }
             }
@@ -666,7 +669,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(filezip))
                     {
-                        UnZipFiles(filezip, Path.GetDirectoryName(filezip), null, false);
+                        if (!UnZipFiles(filezip, Path.GetDirectoryName(filezip), null, false))
+                        {
+                            bResult = false;
+                        }
                     }
                 }
             }

@@ -53,7 +53,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        UnZipFiles(file, Path.GetDirectoryName(file));
+                        if (!UnZipFiles(file, Path.GetDirectoryName(file)))
+                        {
+                            bRetValue = false;
+                        }
                     }
                 }
             }
@@ -326,7 +329,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        UnZipFiles(file, Path.GetDirectoryName(file));
+                        if (!UnZipFiles(file, Path.GetDirectoryName(file)))
+                        {
+                            bRetValue = false;
+                        }
                     }
                 }
             }
@@ -593,7 +599,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        UnZipFiles(file, Path.GetDirectoryName(file));
+                        if (!UnZipFiles(file, Path.GetDirectoryName(file)))
+                        {
+                            bRetValue = false;
+                        }
                     }
                 }
             }

@@ -198,7 +198,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strRarGFileName))
                     {
-                        UnZipFiles(strRarGFileName, Path.GetDirectoryName(strRarGFileName), null, false);
+                        if (!UnZipFiles(strRarGFileName, Path.GetDirectoryName(strRarGFileName), null, false))
+                        {
+                            bRetCode = false;
+                        }
                     }
                 }
             }

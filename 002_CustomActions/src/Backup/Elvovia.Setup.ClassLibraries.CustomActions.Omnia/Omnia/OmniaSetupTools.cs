@@ -50,7 +50,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     //Adapters
                     if (File.Exists(fileZipPath))
                     {
-                        UnZipFiles(fileZipPath, Path.GetDirectoryName(fileZipPath), null, false);
+                        if (!UnZipFiles(fileZipPath, Path.GetDirectoryName(fileZipPath), null, false))
+                        {
+                            isOK = false;
+                        }
                     }
                 }
             }
@@ -347,7 +350,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     //Adapters
                     if (File.Exists(fileZipPath))
                     {
-                        UnZipFiles(fileZipPath, Path.GetDirectoryName(fileZipPath), null, false);
+                        if (!UnZipFiles(fileZipPath, Path.GetDirectoryName(fileZipPath), null, false))
+                        {
+                            isOK = false;
+                        }
                     }
                 }
             }

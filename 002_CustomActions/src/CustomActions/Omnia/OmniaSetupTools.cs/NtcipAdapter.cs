@@ -48,7 +48,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                             // **********
                             // CALL: UNZIP
                             // **********
-                            UnZipFiles(zipFilePath, Path.GetDirectoryName(zipFilePath), null, false);
+                            if (!UnZipFiles(zipFilePath, Path.GetDirectoryName(zipFilePath), null, false))
+                            {
+                                bRESULT = false;
+                            }
                     }
                 }
             }

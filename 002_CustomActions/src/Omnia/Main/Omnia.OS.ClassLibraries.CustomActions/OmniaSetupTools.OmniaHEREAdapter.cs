@@ -131,7 +131,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        UnZipFiles(file, Path.GetDirectoryName(file), null, false);
+                        if (!UnZipFiles(file, Path.GetDirectoryName(file), null, false))
+                        {
+                            bReturn = false;
+                        }
                     }
                 }
 
@@ -499,7 +502,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        UnZipFiles(file, Path.GetDirectoryName(file), null, false);
+                        if (!UnZipFiles(file, Path.GetDirectoryName(file), null, false))
+                        {
+                            bReturn = false;
+                        }
                     }
                 }
             }
@@ -811,7 +817,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(file))
                     {
-                        UnZipFiles(file, Path.GetDirectoryName(file), null, false);
+                        if (!UnZipFiles(file, Path.GetDirectoryName(file), null, false))
+                        {
+                            bReturn = false;
+                        }
                     }
                 }
 

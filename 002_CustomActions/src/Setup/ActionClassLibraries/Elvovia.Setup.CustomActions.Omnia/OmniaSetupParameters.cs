@@ -15,6 +15,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private const string REGISTRY_ROOT = "SOFTWARE\\";
         private const string VALUE_LAST_PRODUCT_UPDATE = "LastProductUpdate";
         private const string VALUE_STORAGE_DIR = "StorageDir";
+        // password dell'utente locale dell'Application Server: letta a parte, non scritta nel log
+        private const string VALUE_APP_SERVER_USER_PASSWORD = "AppServerUserPassword";
 
         // parametri scritti dal setup e letti da GetParametersFromRegistryEx
         private static readonly string[] SETUP_PARAMETERS = {
@@ -31,6 +33,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public string BackupDir { get; set; }
         public string LastProductUpdateDate { get; set; }
         public string StorageDir { get; set; }
+        public string AppServerUserPassword { get; set; }
         public string Info { get; set; }
         public string DBServerName { get; set; }
         public string DBServerIP { get; set; }
@@ -71,7 +74,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
                 SetParameter(strName, string.Empty);
             }
-            BackupDir = LastProductUpdateDate = StorageDir = Info = string.Empty;
+            BackupDir = LastProductUpdateDate = StorageDir = AppServerUserPassword = Info = string.Empty;
         }
 
         private void SetParameter(string strName, string strValue)
@@ -120,6 +123,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                         sbInfo.AppendFormat("{0}={1}; ", strName, strValue);
                     }
                     StorageDir = Convert.ToString(key.GetValue(VALUE_STORAGE_DIR, string.Empty));
+                    AppServerUserPassword = Convert.ToString(key.GetValue(VALUE_APP_SERVER_USER_PASSWORD, string.Empty));
                     LastProductUpdateDate = Convert.ToString(key.GetValue(VALUE_LAST_PRODUCT_UPDATE, string.Empty));
                     Info = "Setup parameters: " + sbInfo.ToString().Trim();
                 }

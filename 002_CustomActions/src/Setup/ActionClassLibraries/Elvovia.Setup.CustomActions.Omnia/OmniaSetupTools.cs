@@ -352,6 +352,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     conn.Close();
                 }
             }
+            else if (bErrorIfNotExecuted)
+            {
+                bRet = false;
+            }
 
             Log(string.Format("Update database - END"));
 
@@ -404,6 +408,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     bRet = false;
                     conn.Close();
                 }
+            }
+            else
+            {
+                bRet = false;
             }
 
             Log(string.Format("Select database execute scalar - END"));
@@ -563,7 +571,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if (File.Exists(strPathZip))
                     {
                         //unzip Micro
-                        UnZipFiles(strPathZip, Path.GetDirectoryName(strPathZip), null, false);
+                        if (!UnZipFiles(strPathZip, Path.GetDirectoryName(strPathZip), null, false))
+                        {
+                            bRet = false;
+                        }
                     }
                 }
             }

@@ -98,7 +98,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 foreach (string strFile in files)
                 {
                     if (File.Exists(strFile))
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile));
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile)))
+                        {
+                            bResult = false;
+                        }
                 }
 
             }
@@ -418,7 +421,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 foreach (string strFile in files)
                 {
                     if (File.Exists(strFile))
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile));
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile)))
+                        {
+                            bResult = false;
+                        }
                 }
 
             }
@@ -789,7 +795,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 foreach (string strFile in files)
                 {
                     if (File.Exists(strFile))
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile));
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile)))
+                        {
+                            bResult = false;
+                        }
                 }
 
             }

@@ -266,7 +266,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 					if (System.IO.File.Exists(sToUnzip)) {
 						string sDir = System.IO.Path.GetDirectoryName(sToUnzip);
 
-						UnZipFiles(sToUnzip, sDir, null, false);
+						if (!UnZipFiles(sToUnzip, sDir, null, false))
+						{
+						    bResult = false;
+						}
 					}
 				}
 			}
@@ -610,7 +613,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 					if (System.IO.File.Exists(sToUnzip)) {
 						string sDir = System.IO.Path.GetDirectoryName(sToUnzip);
 
-						UnZipFiles(sToUnzip, sDir, null, false);
+						if (!UnZipFiles(sToUnzip, sDir, null, false))
+						{
+						    bResult = false;
+						}
 					}
 				}
 			}

@@ -63,7 +63,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFile))
                     {
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false);
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -372,7 +375,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFile))
                     {
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false);
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -666,7 +672,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFile))
                     {
-                        UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false);
+                        if (!UnZipFiles(strFile, Path.GetDirectoryName(strFile), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }

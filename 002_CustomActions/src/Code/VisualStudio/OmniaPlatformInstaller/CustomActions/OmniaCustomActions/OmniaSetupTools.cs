@@ -111,7 +111,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if(File.Exists(zipFileName))
                     {
                         // Unzip file into destination directories 
-                        base.UnZipFiles(zipFileName, Path.GetDirectoryName(zipFileName), null, false);                        
+                        if (!base.UnZipFiles(zipFileName, Path.GetDirectoryName(zipFileName), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -480,7 +483,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if(File.Exists(zipFileName))
                     {
                         // Unzip file into destination directories 
-                        base.UnZipFiles(zipFileName, Path.GetDirectoryName(zipFileName), null, false);                        
+                        if (!base.UnZipFiles(zipFileName, Path.GetDirectoryName(zipFileName), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }
@@ -844,7 +850,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     if(File.Exists(zipFileName))
                     {
                         // Unzip file into destination directories 
-                        base.UnZipFiles(zipFileName, Path.GetDirectoryName(zipFileName), null, false);                        
+                        if (!base.UnZipFiles(zipFileName, Path.GetDirectoryName(zipFileName), null, false))
+                        {
+                            bRes = false;
+                        }
                     }
                 }
             }

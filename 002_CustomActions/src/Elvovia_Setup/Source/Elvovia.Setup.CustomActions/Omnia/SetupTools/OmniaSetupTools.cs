@@ -347,7 +347,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFileName))
                     {
-                        base.UnZipFiles(strFileName, Path.GetDirectoryName(strFileName), null, false);
+                        if (!base.UnZipFiles(strFileName, Path.GetDirectoryName(strFileName), null, false))
+                        {
+                            bRet = false;
+                        }
                     }
                 }
             }
@@ -702,7 +705,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(strFileName))
                     {
-                        base.UnZipFiles(strFileName, Path.GetDirectoryName(strFileName), null, false);
+                        if (!base.UnZipFiles(strFileName, Path.GetDirectoryName(strFileName), null, false))
+                        {
+                            bRet = false;
+                        }
                     }
                 }
             }

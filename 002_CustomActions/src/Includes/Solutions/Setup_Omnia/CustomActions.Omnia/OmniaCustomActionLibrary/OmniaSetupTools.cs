@@ -579,8 +579,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
                 bool bSuccess;
 
-                //create local account
-                bSuccess = CreateLocalWindowsAccount(DEFAULT_USER_NAME_APP_SERVER, DEFAULT_USER_PSWD_APP_SERVER, "Omnia user");
+                //create local account (password from the setup parameters, default if not given)
+                string strPassword = OSP.AppServerUserPassword != string.Empty ? OSP.AppServerUserPassword : DEFAULT_USER_PSWD_APP_SERVER;
+                bSuccess = CreateLocalWindowsAccount(DEFAULT_USER_NAME_APP_SERVER, strPassword, "Omnia user");
                 if ( bSuccess )
                 {
                     //full control target drive for local account

@@ -538,7 +538,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (File.Exists(fileNameItem))
                     {
-                        UnZipFiles(fileNameItem, Path.GetDirectoryName(fileNameItem), null/*no password*/, false/*oberwrite*/);
+                        if (!UnZipFiles(fileNameItem, Path.GetDirectoryName(fileNameItem), null/*no password*/, false/*oberwrite*/))
+                        {
+                            bRet = false;
+                        }
                     }
                 }
             }
