@@ -522,7 +522,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 						// Start UNZIP
 						if (!UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName)))
 						{
-						    bRes = false;
+							bRes = false;
 						}
 					}
 				}
@@ -848,7 +848,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 						// Start UNZIP
 						if (!UnZipFiles(strOHFileName, Path.GetDirectoryName(strOHFileName)))
 						{
-						    bRes = false;
+							bRes = false;
 						}
 					}
 				}

@@ -266,9 +266,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 					if (System.IO.File.Exists(sToUnzip)) {
 						string sDir = System.IO.Path.GetDirectoryName(sToUnzip);
 
-						if (!UnZipFiles(sToUnzip, sDir, null, false))
-						{
-						    bResult = false;
+						if (!UnZipFiles(sToUnzip, sDir, null, false)) {
+							bResult = false;
 						}
 					}
 				}
@@ -613,9 +612,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 					if (System.IO.File.Exists(sToUnzip)) {
 						string sDir = System.IO.Path.GetDirectoryName(sToUnzip);
 
-						if (!UnZipFiles(sToUnzip, sDir, null, false))
-						{
-						    bResult = false;
+						if (!UnZipFiles(sToUnzip, sDir, null, false)) {
+							bResult = false;
 						}
 					}
 				}
