@@ -113,7 +113,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
                 catch (Exception err)
                 {
                     string strInfo = string.Format("Section: {0} Key: {1} File: {2}", Section, Key, path);
-                    SetErrorInfo(41, err, strInfo);
+                    SetErrorInfo(ERROR_READ_INI_FLOAT_VALUE, err, strInfo);
                 }
             }
             return fReturnValue;

@@ -309,7 +309,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
             catch (Exception ex)
             {
                 result = false;
-                SetErrorInfo(56, ex, _serviceName);
+                SetErrorInfo(ERROR_START_WIN_SERVICES, ex, _serviceName);
                 GenericTaskActionElement eVarInfo = new GenericTaskActionElement();
                 eVarInfo.ActionName = "winservicemanager";
                 eVarInfo.ActionType = "start";
@@ -342,7 +342,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
             catch (Exception ex)
             {
                 result = false;
-                SetErrorInfo(57, ex, _serviceName);
+                SetErrorInfo(ERROR_STOP_WIN_SERVICES, ex, _serviceName);
                 GenericTaskActionElement eVarInfo = new GenericTaskActionElement();
                 eVarInfo.ActionName = "winservicemanager";
                 eVarInfo.ActionType = "stop";
@@ -492,7 +492,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
             {
                 result = false;
                 string timeStamp = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff ");
-                SetErrorInfo(19, e, _serviceName);
+                SetErrorInfo(ERROR_REGISTER_SERVICE, e, _serviceName);
                 FireGuiEvent("error", timeStamp + LastErrorCodePrefixString);
             }
 
@@ -527,7 +527,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
             {
                 result = false;
                 string timeStamp = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff ");
-                SetErrorInfo(20, e, _serviceName);
+                SetErrorInfo(ERROR_UNREGISTER_SERVICE, e, _serviceName);
                 FireGuiEvent("error", timeStamp + LastErrorCodePrefixString);
             }
             
@@ -583,7 +583,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions
             {
                 if (result == 0) { result = -9999; }
                 string timeStamp = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fff ");
-                SetErrorInfo(19, e, strServiceName);
+                SetErrorInfo(ERROR_REGISTER_SERVICE, e, strServiceName);
                 FireGuiEvent("error", timeStamp + LastErrorCodePrefixString);
             }
 
