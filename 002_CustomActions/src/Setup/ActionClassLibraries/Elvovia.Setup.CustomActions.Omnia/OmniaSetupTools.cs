@@ -200,7 +200,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             }
             catch (Exception ex)
             {
-                SetErrorInfo(53, ex, strInfo);
+                SetErrorInfo(ERROR_GETTING_DB_CONN_STRING, ex, strInfo);
                 Log(this.LastErrorCodePrefixString);
                 bRet = false;
             }
@@ -239,7 +239,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             }
             catch (Exception ex)
             {
-                SetErrorInfo(53, ex, strInfo);
+                SetErrorInfo(ERROR_GETTING_DB_CONN_STRING, ex, strInfo);
                 Log(this.LastErrorCodePrefixString);
                 bRet = false;
             }
@@ -292,7 +292,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                             {
                                 if (bErrorIfNotExecuted)
                                 {
-                                    SetErrorInfo(4, strDBName);
+                                    SetErrorInfo(ERROR_DB_OPEN, strDBName);
                                     Log(this.LastErrorCodePrefixString);
                                 }
                                 conn = null;
@@ -304,7 +304,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                             if (bErrorIfNotExecuted)
                             {
-                                SetErrorInfo(2, strDBInstance);
+                                SetErrorInfo(ERROR_DB_NOT_FOUND, strDBInstance);
                                 Log(this.LastErrorCodePrefixString);
                             }
                         }
@@ -344,7 +344,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     if (bErrorIfNotExecuted)
                     {
-                        SetErrorInfo(3, ex, sqlCommand);
+                        SetErrorInfo(ERROR_DB_SELECT_OR_UPDATE_EXCEPTION, ex, sqlCommand);
                         Log(this.LastErrorCodePrefixString);
 
                         bRet = false;
@@ -402,7 +402,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 }
                 catch (Exception ex)
                 {
-                    SetErrorInfo(3, ex, sqlCommand);
+                    SetErrorInfo(ERROR_DB_SELECT_OR_UPDATE_EXCEPTION, ex, sqlCommand);
                     Log(this.LastErrorCodePrefixString);
 
                     bRet = false;

@@ -142,7 +142,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
                 if (exitCode == 0)
                     exitCode = -9999;
-                this.SetErrorInfo(19, e, strServName);
+                this.SetErrorInfo(ERROR_REGISTER_SERVICE, e, strServName);
                 Log(this.LastErrorCodePrefixString);
             }
 
@@ -173,7 +173,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
                 if (exitCode == 0)
                     exitCode = -9999;
-                this.SetErrorInfo(20, e, strServName);
+                this.SetErrorInfo(ERROR_UNREGISTER_SERVICE, e, strServName);
                 Log(this.LastErrorCodePrefixString);
             }
             return exitCode;
