@@ -191,13 +191,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaNTCIP1206Adapter_BackupBeforeUninstall()
         {
-            bool bAbortIfIdentical = false;
-            InstallationType iInstallationType = GetInstallationType(bAbortIfIdentical);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaNTCIP1206Adapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!bAbortIfIdentical)
+                if (!bNewInstall)
                 {
                     string sCurrDir = OSP.TargetDir + @"Installer\OmniaSetupNTCIP1206AdapterCustomActions";
                     string sNewFilter = string.Format("*_{0}", MS_NTCIP1206_ADAPTER_SETUP_PRODUCT_LOG);
@@ -466,13 +466,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaMVDSAdapter_BackupBeforeUninstall()
         {
-            bool bAbortIfIdentical = false;
-            InstallationType iInstallationType = GetInstallationType(bAbortIfIdentical);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaMVDSAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!bAbortIfIdentical)
+                if (!bNewInstall)
                 {
                     string sCurrDir = OSP.TargetDir + @"Installer\OmniaSetupMVDSAdapterCustomActions";
                     string sNewFilter = string.Format("*_{0}", MS_MVDS_ADAPTER_SETUP_PRODUCT_LOG);
@@ -724,13 +724,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaIRDAdapter_BackupBeforeUninstall()
         {
-            bool bAbortIfIdentical = false;
-            InstallationType iInstallationType = GetInstallationType(bAbortIfIdentical);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaIRDAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!bAbortIfIdentical)
+                if (!bNewInstall)
                 {
                     string sCurrDir = OSP.TargetDir + @"Installer\OmniaSetupIRDAdapterCustomActions";
                     string sNewFilter = string.Format("*_{0}", MS_IRD_ADAPTER_SETUP_PRODUCT_LOG);

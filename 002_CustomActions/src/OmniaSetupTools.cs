@@ -261,17 +261,17 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaNTCIP1203Adapter_BackupBeforeUninstall()
         {
-            bool bHBI = false;
+            bool bNewInstall = false;
 
             SetupTools.InstallationType iInstallationType;
-            iInstallationType = this.GetInstallationType(bHBI);
+            iInstallationType = this.GetInstallationType(bNewInstall);
             if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string outputFolder = OmniaNTCIP1203Adapter_BackupResources(iInstallationType);
 
                 Log("************* End Backup **************");
 
-                if (!bHBI)
+                if (!bNewInstall)
                 {
                     string strSourceInstallerFilePath = OSP.TargetDir + @"Installer\OmniaSetupNTCIP1203AdapterCustomActions";
                     string strSearchPattern = string.Format("*_{0}", MS_NTCIP1203_ADAPTER_SETUP_PRODUCT_LOG);
@@ -570,17 +570,17 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void DbMachineBackupBeforeUninstall()
         {
-            bool bHBI = false;
+            bool bNewInstall = false;
 
             SetupTools.InstallationType iInstallationType;
-            iInstallationType = this.GetInstallationType(bHBI);
+            iInstallationType = this.GetInstallationType(bNewInstall);
             if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string outputFolder = DbMachineBackupResources(iInstallationType);
 
                 Log("************* End Backup **************");
 
-                if (!bHBI)
+                if (!bNewInstall)
                 {
                     string strSourceInstallerFilePath = OSP.TargetDir + @"Installer\OmniaSetupDbComponentsCustomActions";
                     string strSearchPattern = string.Format("*_{0}", DBS_SETUP_PRODUCT_LOG);

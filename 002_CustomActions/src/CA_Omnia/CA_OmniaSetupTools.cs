@@ -545,8 +545,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaTravelTime_BackupBeforeUninstall()
         {
-            bool bCreateBackup = false;
-            InstallationType iInstallationType = GetInstallationType(bCreateBackup);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             // Se presente una versione precedente effettuo il backup
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -558,7 +558,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log(@"************* End Backup **************");
 
                 // Sposto il file di log all'interno della cartella del backup
-                if (!bCreateBackup)
+                if (!bNewInstall)
                 {
                     string strSourceDir = OSP.TargetDir + @"Installer\OmniaSetupTravelTimeCustomActions";
                     string filter = string.Format("*_{0}", MS_TT_SETUP_PRODUCT_LOG);
@@ -983,8 +983,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaSNAPSAdapter_BackupBeforeUninstall()
         {
-            bool bCreateBackup = false;
-            InstallationType iInstallationType = GetInstallationType(bCreateBackup);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             // Se presente una versione precedente effettuo il backup
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -996,7 +996,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log(@"************* End Backup **************");
 
                 // Sposto il file di log all'interno della cartella del backup
-                if (!bCreateBackup)
+                if (!bNewInstall)
                 {
                     string strSourceDir = OSP.TargetDir + @"Installer\OmniaSetupSNAPSAdapterCustomActions";
                     string filter = string.Format("*_{0}", MS_SNAPS_ADAPTER_SETUP_PRODUCT_LOG);

@@ -192,8 +192,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaDataSync_BackupBeforeUninstall()
         {
-            bool bOutputBackupDirIfInstallationLaterReinstallation = false;
-            InstallationType iInstallationType = GetInstallationType(bOutputBackupDirIfInstallationLaterReinstallation);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -202,7 +202,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bOutputBackupDirIfInstallationLaterReinstallation == false)
+                if (bNewInstall == false)
                 {
                     string CustomActionsDir = OSP.TargetDir + "Installer\\" + "OmniaSetupDataSyncCustomActions";
                     string fileSearchPattern = String.Format("*_{0}", MS_DATA_SYNC_SETUP_PRODUCT_LOG);
@@ -566,8 +566,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaAssetManagementSystems_BackupBeforeUninstall()
         {
-            bool bOutputBackupDirIfInstallationLaterReinstallation = false;
-            InstallationType iInstallationType = GetInstallationType(bOutputBackupDirIfInstallationLaterReinstallation);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -576,7 +576,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bOutputBackupDirIfInstallationLaterReinstallation == false)
+                if (bNewInstall == false)
                 {
                     string CustomActionsDir = OSP.TargetDir + "Installer\\" + "OmniaSetupAssetManagementSystemsCustomActions";
                     string fileSearchPattern = String.Format("*_{0}", MS_AMS_SETUP_PRODUCT_LOG);
@@ -850,8 +850,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaUTCInterface_BackupBeforeUninstall()
         {
-            bool bOutputBackupDirIfInstallationLaterReinstallation = false;
-            InstallationType iInstallationType = GetInstallationType(bOutputBackupDirIfInstallationLaterReinstallation);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -860,7 +860,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bOutputBackupDirIfInstallationLaterReinstallation == false)
+                if (bNewInstall == false)
                 {
                     string CustomActionsDir = OSP.TargetDir + "Installer\\" + "OmniaSetupUTCInterfaceCustomActions";
                     string fileSearchPattern = String.Format("*_{0}", MS_UTCI_SETUP_PRODUCT_LOG);

@@ -128,10 +128,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
          public void OmniaOPCUAElectronicSignsServer_BackupBeforeUninstall()
         {
-            bool bDeleteBackupDirAfterRestore = false;
+            bool bNewInstall = false;
 
             // Check che installazione è UPGRADE o UPDATE
-            SetupTools.InstallationType iInstallationType = GetInstallationType(bDeleteBackupDirAfterRestore);
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -140,7 +140,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
 
-                if (bDeleteBackupDirAfterRestore == false)
+                if (bNewInstall == false)
                 {
                     string strLogDir = OSP.TargetDir + @"Installer\OmniaSetupOPCUAElectronicSignsServerCustomActions";
                     string strBackupLogDir = strBackupDir;
@@ -430,10 +430,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
          public void OmniaLCSEngine_BackupBeforeUninstall()
         {
-            bool bDeleteBackupDirAfterRestore = false;
+            bool bNewInstall = false;
 
             // Check che installazione è UPGRADE o UPDATE
-            SetupTools.InstallationType iInstallationType = GetInstallationType(bDeleteBackupDirAfterRestore);
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -442,7 +442,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
 
-                if (bDeleteBackupDirAfterRestore == false)
+                if (bNewInstall == false)
                 {
                     string strLogDir = OSP.TargetDir + @"Installer\OmniaSetupLCSEngineCustomActions";
                     string strBackupLogDir = strBackupDir;
@@ -747,10 +747,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
          public void OmniaWonderwareAdapter_BackupBeforeUninstall()
         {
-            bool bDeleteBackupDirAfterRestore = false;
+            bool bNewInstall = false;
 
             // Check che installazione è UPGRADE o UPDATE
-            SetupTools.InstallationType iInstallationType = GetInstallationType(bDeleteBackupDirAfterRestore);
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -759,7 +759,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
 
-                if (bDeleteBackupDirAfterRestore == false)
+                if (bNewInstall == false)
                 {
                     string strLogDir = OSP.TargetDir + @"Installer\OmniaSetupWonderwareAdapterCustomActions";
                     string strBackupLogDir = strBackupDir;

@@ -197,10 +197,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaDataLakeAdapter_BackupBeforeUninstall()
             {
-            bool bIgnoreLogFileCopy = false;
+            bool bNewInstall = false;
 
             //Verifico il tipo di installazione
-            InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
@@ -223,7 +223,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bIgnoreLogFileCopy == false)
+                if (bNewInstall == false)
                     {
                     //Copio i file di Log all'interno della cartella di Backup
                     string strTargetLogDir = this.OSP.TargetDir + @"Installer\OmniaSetupDataLakeAdapterCustomActions";
@@ -332,10 +332,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaARHAdapter_BackupBeforeUninstall()
             {
-            bool bIgnoreLogFileCopy = false;
+            bool bNewInstall = false;
 
             //Verifico il tipo di installazione
-            InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
@@ -344,7 +344,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bIgnoreLogFileCopy == false)
+                if (bNewInstall == false)
                     {
                     //Copio i file di Log all'interno della cartella di Backup
                     string strTargetLogDir = this.OSP.TargetDir + @"Installer\OmniaSetupARHAdapterCustomActions";
@@ -673,10 +673,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaSignalFeedbackExporter_BackupBeforeUninstall()
             {
-            bool bIgnoreLogFileCopy = false;
+            bool bNewInstall = false;
 
             //Verifico il tipo di installazione
-            InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
@@ -685,7 +685,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bIgnoreLogFileCopy == false)
+                if (bNewInstall == false)
                     {
                     //Copio i file di Log all'interno della cartella di Backup
                     string strTargetLogDir = this.OSP.TargetDir + @"Installer\OmniaSetupSignalFeedbackExporterCustomActions";
@@ -1048,10 +1048,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaPTVAdapter_BackupBeforeUninstall()
             {
-            bool bIgnoreLogFileCopy = false;
+            bool bNewInstall = false;
 
             //Verifico il tipo di installazione
-            InstallationType iInstallationType = GetInstallationType(bIgnoreLogFileCopy);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
                 {
@@ -1060,7 +1060,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (bIgnoreLogFileCopy == false)
+                if (bNewInstall == false)
                     {
                     //Copio i file di Log all'interno della cartella di Backup
                     string strTargetLogDir = this.OSP.TargetDir + @"Installer\OmniaSetupPTVAdapterCustomActions";

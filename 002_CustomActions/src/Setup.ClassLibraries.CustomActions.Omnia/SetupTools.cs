@@ -127,10 +127,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaRMCDataSync_BackupBeforeUninstall()
         {
-            bool bLocal = false;
+            bool bNewInstall = false;
 
             // Get the installation type
-            InstallationType iInstallationType = GetInstallationType(bLocal);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             // Backup before uninstallation
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -139,7 +139,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string strNewBackupDir = OmniaRMCDataSync_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
 
-                if (bLocal == false)
+                if (bNewInstall == false)
                 {
                     //
                     // Move this file setup log
@@ -595,10 +595,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaQMICAdapter_BackupBeforeUninstall()
         {
-            bool bLocal = false;
+            bool bNewInstall = false;
 
             // Get the installation type
-            InstallationType iInstallationType = GetInstallationType(bLocal);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             // Backup before uninstallation
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -607,7 +607,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string strNewBackupDir = OmniaQMICAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
 
-                if (bLocal == false)
+                if (bNewInstall == false)
                 {
                     //
                     // Move this file setup log
@@ -1041,10 +1041,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaISUAdapter_BackupBeforeUninstall()
         {
-            bool bLocal = false;
+            bool bNewInstall = false;
 
             // Get the installation type
-            InstallationType iInstallationType = GetInstallationType(bLocal);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             // Backup before uninstallation
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -1053,7 +1053,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string strNewBackupDir = OmniaISUAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
 
-                if (bLocal == false)
+                if (bNewInstall == false)
                 {
                     //
                     // Move this file setup log

@@ -246,16 +246,16 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaCCAMMessageGenerator_BackupBeforeUninstall()
         {
-            bool bIgnoreAppPool = false;
+            bool bNewInstall = false;
 
-            InstallationType iInstallationType = GetInstallationType(bIgnoreAppPool);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaCCAMMessageGenerator_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
 				// Uninstall , sposta i file CommitLog e RollbackLog nella cartella di Backup
-				if (!bIgnoreAppPool)
+				if (!bNewInstall)
 				{
 					string strLogFileDir = OSP.TargetDir + "Installer\\OmniaSetupCCAMMessageGeneratorCustomActions";
 					string strLogFile = String.Format("*_{0}", MS_CCAM_MG_SETUP_PRODUCT_LOG);
@@ -573,16 +573,16 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 		/// </summary>
 		public void OmniaAssetDiscoveryAdapter_BackupBeforeUninstall()
 		{
-			bool bIgnoreAppPool = false;
+			bool bNewInstall = false;
 
-			InstallationType iInstallationType = GetInstallationType(bIgnoreAppPool);
+			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 			if (iInstallationType != InstallationType.NEW_INSTALLATION)
 			{
 				string strBackupDir = OmniaAssetDiscoveryAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
 				// Uninstall , sposta i file CommitLog e RollbackLog nella cartella di Backup
-				if (!bIgnoreAppPool)
+				if (!bNewInstall)
 				{
 					string strLogFileDir = OSP.TargetDir + "Installer\\OmniaSetupAssetDiscoveryAdapterCustomActions";
 					string strLogFile = String.Format("*_{0}", MS_ADISC_ADAPTER_SETUP_PRODUCT_LOG);
@@ -923,16 +923,16 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 		/// </summary>
 		public void OmniaFLUXAdapter_BackupBeforeUninstall()
 		{
-			bool bIgnoreAppPool = false;
+			bool bNewInstall = false;
 
-			InstallationType iInstallationType = GetInstallationType(bIgnoreAppPool);
+			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 			if (iInstallationType != InstallationType.NEW_INSTALLATION)
 			{
 				string strBackupDir = OmniaFLUXAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
 				// Uninstall , sposta i file CommitLog e RollbackLog nella cartella di Backup
-				if (!bIgnoreAppPool)
+				if (!bNewInstall)
 				{
 					string strLogFileDir = OSP.TargetDir + "Installer\\OmniaSetupFLUXAdapterCustomActions";
 					string strLogFile = String.Format("*_{0}", MS_FLUX_ADAPTER_SETUP_PRODUCT_LOG);

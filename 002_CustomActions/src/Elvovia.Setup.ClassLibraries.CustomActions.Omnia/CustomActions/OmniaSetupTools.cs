@@ -219,8 +219,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaTattileAdapter_BackupBeforeUninstall()
         {
             // For backup
-            bool bViewLogWin = false;
-            InstallationType iInstallationType = GetInstallationType(bViewLogWin);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Backup
@@ -229,7 +229,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 base.Log("************* End Backup **************");
 
                 // Backup on going in another file
-                if (!bViewLogWin)
+                if (!bNewInstall)
                 {
                     string strLogPath = OSP.TargetDir + @"Installer\OmniaSetupTattileAdapterCustomActions";
                     string strTypeFileName = string.Format(@"*_{0}", MS_TAT_ADAPTER_SETUP_PRODUCT_LOG);
@@ -508,8 +508,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaQPROAdapter_BackupBeforeUninstall()
         {
             // For backup
-            bool bViewLogWin = false;
-            InstallationType iInstallationType = GetInstallationType(bViewLogWin);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Backup
@@ -518,7 +518,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 base.Log("************* End Backup **************");
 
                 // Backup on going in another file
-                if (!bViewLogWin)
+                if (!bNewInstall)
                 {
                     string strLogPath = OSP.TargetDir + @"Installer\OmniaSetupQPROAdapterCustomActions";
                     string strTypeFileName = string.Format(@"*_{0}", MS_QPRO_ADAPTER_SETUP_PRODUCT_LOG);
@@ -809,8 +809,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaSWARMAdapter_BackupBeforeUninstall()
         {
             // For backup
-            bool bViewLogWin = false;
-            InstallationType iInstallationType = GetInstallationType(bViewLogWin);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Backup
@@ -819,7 +819,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 base.Log("************* End Backup **************");
 
                 // Backup on going in another file
-                if (!bViewLogWin)
+                if (!bNewInstall)
                 {
                     string strLogPath = OSP.TargetDir + @"Installer\OmniaSetupSWARMAdapterCustomActions";
                     string strTypeFileName = string.Format(@"*_{0}", MS_SWARM_ADAPTER_SETUP_PRODUCT_LOG);

@@ -344,10 +344,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaADAMAdapter_BackupBeforeUninstall()
         {
-            const bool bLipsiaOnlyMode = false;
+            const bool bNewInstall = false;
             SetupTools.InstallationType iInstallationType;
 
-            iInstallationType = GetInstallationType(bLipsiaOnlyMode);
+            iInstallationType = GetInstallationType(bNewInstall);
 
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -357,7 +357,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
                 // Move Installation Log
-                if (!bLipsiaOnlyMode)
+                if (!bNewInstall)
                 {
                     string strSrcDir = OSP.TargetDir + "Installer\\OmniaSetupADAMAdapterCustomActions";
                     string filterFileType = string.Format("*_{0}", MS_ADAM_ADAPTER_SETUP_PRODUCT_LOG);
@@ -729,10 +729,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaCitilogAdapter_BackupBeforeUninstall()
         {
-            const bool bLipsiaOnlyMode = false;
+            const bool bNewInstall = false;
             SetupTools.InstallationType iInstallationType;
 
-            iInstallationType = GetInstallationType(bLipsiaOnlyMode);
+            iInstallationType = GetInstallationType(bNewInstall);
 
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
@@ -742,7 +742,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
                 // Move Installation Log
-                if (!bLipsiaOnlyMode)
+                if (!bNewInstall)
                 {
                     string strSrcDir = OSP.TargetDir + "Installer\\OmniaSetupCitilogAdapterCustomActions";
                     string filterFileType = string.Format("*_{0}", MS_CLOG_ADAPTER_SETUP_PRODUCT_LOG);

@@ -112,8 +112,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaSignalGroups_BackupBeforeUninstall()
         {
             // test if installed version and get BackupDir
-            bool bDirInRegistry = false;
-            InstallationType iInstallationType = GetInstallationType(bDirInRegistry);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // backup
@@ -121,7 +121,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
                 // move configuration logs form Installer to BackupDir
-                if (!bDirInRegistry)
+                if (!bNewInstall)
                 {
                     string strDirInstallerCustomActions = OSP.TargetDir + @"Installer\OmniaSetupSignalGroupsCustomActions";
                     string strFilter = string.Format("*_{0}", MS_SIGNAL_GROUPS_SETUP_PRODUCT_LOG);
@@ -373,8 +373,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaAPMAdapter_BackupBeforeUninstall()
         {
             // test if installed version and get BackupDir
-            bool bDirInRegistry = false;
-            InstallationType iInstallationType = GetInstallationType(bDirInRegistry);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // backup
@@ -382,7 +382,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
                 // move configuration logs form Installer to BackupDir
-                if (!bDirInRegistry)
+                if (!bNewInstall)
                 {
                     string strDirInstallerCustomActions = OSP.TargetDir + @"Installer\OmniaSetupAPMAdapterCustomActions";
                     string strFilter = string.Format("*_{0}", MS_APM_ADAPTER_SETUP_PRODUCT_LOG);
@@ -648,8 +648,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaWorkFlowManager_BackupBeforeUninstall()
         {
             // test if installed version and get BackupDir
-            bool bDirInRegistry = false;
-            InstallationType iInstallationType = GetInstallationType(bDirInRegistry);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // backup
@@ -657,7 +657,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
 
                 // move configuration logs form Installer to BackupDir
-                if (!bDirInRegistry)
+                if (!bNewInstall)
                 {
                     string strDirInstallerCustomActions = OSP.TargetDir + @"Installer\OmniaSetupWorkFlowManagerCustomActions";
                     string strFilter = string.Format("*_{0}", MS_WFM_SETUP_PRODUCT_LOG);

@@ -259,16 +259,16 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaGENETECAdapter_BackupBeforeUninstall()
         {
-            bool bIsUpgrade = false;
+            bool bNewInstall = false;
             SetupTools.InstallationType iInstallationType = SetupTools.InstallationType.NEW_INSTALLATION;
 
-            iInstallationType = GetInstallationType(bIsUpgrade);
+            iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strESBackupDir = OmniaGENETECAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
 
-                if (bIsUpgrade == false)
+                if (bNewInstall == false)
                 {
                     //Move product config log file
                     string InstallFolder = OSP.TargetDir + @"Installer\OmniaSetupGENETECAdapterCustomActions";

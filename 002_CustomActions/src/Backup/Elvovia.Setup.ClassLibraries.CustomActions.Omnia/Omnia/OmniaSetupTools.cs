@@ -98,14 +98,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaQuavenor2020_BackupBeforeUninstall()
         {
-            bool isDevEnv = false;
-            SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
+            bool bNewInstall = false;
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
             //Personalizziamo le azioni da parte del product
             if (iInstallationType != InstallationType.NEW_INSTALLATION )
             {
                 string strBackupDir = OmniaQuavenor2020_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!isDevEnv)
+                if (!bNewInstall)
                 {
                     string sourcePath = OSP.TargetDir + "Installer\\OmniaSetupQuavenor2020CustomActions";
                     string filter = string.Format("*_{0}", MS_PD_ADAPTER_SETUP_PRODUCT_LOG);
@@ -394,14 +394,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaOHVDAdapter_BackupBeforeUninstall()
         {
-            bool isDevEnv = false;
-            SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
+            bool bNewInstall = false;
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
             //Personalizziamo le azioni da parte del product
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaOHVDAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!isDevEnv)
+                if (!bNewInstall)
                 {
                     string sourcePath = OSP.TargetDir + "Installer\\OmniaSetupOHVDAdapterCustomActions";
                     string filter = string.Format("*_{0}", MS_OHVD_ADAPTER_SETUP_PRODUCT_LOG);
@@ -851,13 +851,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaWebCommonsBackupBeforeUninstall()
         {
-            bool isDevEnv = false;
-            SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
+            bool bNewInstall = false;
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaWebCommonsBackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!isDevEnv)
+                if (!bNewInstall)
                 {
                     string sourcePath = OSP.TargetDir + "Installer\\OmniaSetupWebCommonsCustomActions";
                     string filter = string.Format("*_{0}", WEBC_SETUP_PRODUCT_LOG);
@@ -872,8 +872,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaWebBackupBeforeUninstall()
         {
-            bool isDevEnv = false;
-            SetupTools.InstallationType iInstallationType = GetInstallationType(isDevEnv);
+            bool bNewInstall = false;
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
             //Personalizziamo le azioni da parte del product
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -895,7 +895,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 CopyDirectory(targetDireWebData, targetBackUpDireWebData);
 
                 Log("************* End Backup **************");
-                if (!isDevEnv)
+                if (!bNewInstall)
                 {
                     string sourcePath = OSP.TargetDir + "Installer\\OmniaSetupWebCustomActions";
                     string filter = string.Format("*_{0}", WEB_SETUP_PRODUCT_LOG);

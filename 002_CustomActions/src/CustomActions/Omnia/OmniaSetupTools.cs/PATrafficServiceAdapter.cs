@@ -99,10 +99,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         }
         public void OmniaPATrafficServiceAdapter_BackupBeforeUninstall()
         {
-            bool bNotifyBackupDir = false;
+            bool bNewInstall = false;
 
             // Evaluate Installation Type
-            InstallationType enumInstallationType = GetInstallationType(bNotifyBackupDir);
+            InstallationType enumInstallationType = GetInstallationType(bNewInstall);
 
             if (enumInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -112,7 +112,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 Log("************* End Backup **************");
                 //*************
 
-                if (!bNotifyBackupDir)
+                if (!bNewInstall)
                 {
                     // Move log file of the product to update
                     // Target directory

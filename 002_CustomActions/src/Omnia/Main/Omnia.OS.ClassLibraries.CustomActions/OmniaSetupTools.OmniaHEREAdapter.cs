@@ -194,9 +194,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
 
 
-            bool bCreateFolderOnRoot = false;
+            bool bNewInstall = false;
 
-            InstallationType iInstallationType = GetInstallationType(bCreateFolderOnRoot);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -207,7 +207,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bCreateFolderOnRoot)
+                if (!bNewInstall)
                 {
                     string strLogSourceDir = OSP.TargetDir + "Installer" +
                         "\\" + "OmniaSetupHEREAdapterCustomActions";
@@ -589,9 +589,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaWCMServiceBackupBeforeUninstall()
         {
-            bool bCreateFolderOnRoot = false;
+            bool bNewInstall = false;
 
-            InstallationType iInstallationType = GetInstallationType(bCreateFolderOnRoot);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -613,7 +613,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 CopyDirectory(strWCMOMNIAFolder, strWCMOMNIABackupFolder);
                 Log("************* End Backup **************");
 
-                if (!bCreateFolderOnRoot)
+                if (!bNewInstall)
                 {
                     string strLogSourceDir = OSP.TargetDir + "Installer" +
                         "\\" + "OmniaSetupWCMServiceCustomActions";
@@ -875,9 +875,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
 
 
-            bool bCreateFolderOnRoot = false;
+            bool bNewInstall = false;
 
-            InstallationType iInstallationType = GetInstallationType(bCreateFolderOnRoot);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -888,7 +888,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bCreateFolderOnRoot)
+                if (!bNewInstall)
                 {
                     string strLogSourceDir = OSP.TargetDir + "Installer" +
                         "\\" + "OmniaSetupSurvisionAdapterCustomActions";

@@ -625,15 +625,15 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         }
         public void OmniaTomTomAdapter_BackupBeforeUninstall()
         {
-            bool bRes = false;
-            InstallationType installationType = GetInstallationType(bRes);
+            bool bNewInstall = false;
+            InstallationType installationType = GetInstallationType(bNewInstall);
             
             if (installationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = OmniaTomTomAdapter_BackupResources(installationType);
                 Log("************* End Backup **************");
 
-                if (!bRes)
+                if (!bNewInstall)
                 {
                     //////backup custom action logs
                     string strPathSource = OSP.TargetDir + @"Installer\OmniaSetupTomTomAdapterCustomActions";

@@ -149,8 +149,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaTomTomRealTimeDataFeedAdapter_BackupBeforeUninstall()
         {
-            bool bTestTheScript = false;
-            InstallationType iInstallationType = GetInstallationType(bTestTheScript);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -158,7 +158,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bTestTheScript)
+                if (!bNewInstall)
                 {
                     //Move Log file
                     string strLogDir = OSP.TargetDir + "Installer\\OmniaSetupTomTomRealTimeDataFeedAdapterCustomActions";
@@ -504,8 +504,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaSCATSAdapter_BackupBeforeUninstall()
         {
-            bool bTestTheScript = false;
-            InstallationType iInstallationType = GetInstallationType(bTestTheScript);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -513,7 +513,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bTestTheScript)
+                if (!bNewInstall)
                 {
                     //Move Log file
                     string strLogDir = OSP.TargetDir + "Installer\\OmniaSetupScatsAdapterCustomActions";
@@ -856,8 +856,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaElectronicSigns_BackupBeforeUninstall()
         {
-            bool bTestTheScript = false;
-            InstallationType iInstallationType = GetInstallationType(bTestTheScript);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
@@ -865,7 +865,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bTestTheScript)
+                if (!bNewInstall)
                 {
                     //Move Log file
                     string strLogDir = OSP.TargetDir + "Installer\\OmniaSetupElectronicSignsCustomActions";

@@ -39,16 +39,16 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 		}
 
 		public void OmniaElasticAdapter_BackupBeforeUninstall() {
-			bool bRemoveSetupLog = false;
+			bool bNewInstall = false;
 
 
-			InstallationType iInstallationType = GetInstallationType(bRemoveSetupLog);
+			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				string sBkDir = OmniaElasticAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
 				//move setup log file
-				if (!bRemoveSetupLog) {
+				if (!bNewInstall) {
 					string sInstallerPath = OSP.TargetDir + @"Installer" + @"\" + @"OmniaSetupElasticAdapterCustomActions";
 					string wildCardSetupLog = string.Format("*_{0}", MS_ELA_ADAPTER_SETUP_PRODUCT_LOG);
 					MoveFileTypeFromDirectory(sInstallerPath, sBkDir, wildCardSetupLog, true);
@@ -319,15 +319,15 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 		}
 
 		public void OmniaCoreExtensionManagers_BackupBeforeUninstall() {
-			bool bRemoveSetupLog = false;
+			bool bNewInstall = false;
 
-			InstallationType iInstallationType = GetInstallationType(bRemoveSetupLog);
+			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				string sBkDir = OmniaCoreExtensionManagers_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
 				//move setup log file
-				if (!bRemoveSetupLog) {
+				if (!bNewInstall) {
 					string sInstallerPath = OSP.TargetDir + @"Installer" + @"\" + @"OmniaSetupCoreExtensionManagersCustomActions";
 					string wildCardSetupLog = string.Format("*_{0}", MS_CORE_EXT_MANAGERS_SETUP_PRODUCT_LOG);
 					MoveFileTypeFromDirectory(sInstallerPath, sBkDir, wildCardSetupLog, true);
@@ -658,15 +658,15 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia {
 		}
 
 		public void OmniaTomTomIntermediateTrafficAdapter_BackupBeforeUninstall() {
-			bool bRemoveSetupLog = false;
+			bool bNewInstall = false;
 
-			InstallationType iInstallationType = GetInstallationType(bRemoveSetupLog);
+			InstallationType iInstallationType = GetInstallationType(bNewInstall);
 			if (iInstallationType != InstallationType.NEW_INSTALLATION) {
 				string sBkDir = OmniaTomTomIntermediateTrafficAdapter_BackupResources(iInstallationType);
 				Log("************* End Backup **************");
 
 				//move setup log file
-				if (!bRemoveSetupLog) {
+				if (!bNewInstall) {
 					string sInstallerPath = OSP.TargetDir + @"Installer" + @"\" + @"OmniaSetupTomTomIntTrafficAdapterCustomActions";
 					string wildCardSetupLog = string.Format("*_{0}", MS_TTIT_ADAPTER_SETUP_PRODUCT_LOG);
 					MoveFileTypeFromDirectory(sInstallerPath, sBkDir, wildCardSetupLog, true);

@@ -135,14 +135,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaNTCIP1204Adapter_BackupBeforeUninstall()
         {
-            bool bDeleteOldBackups = false;
-            InstallationType iInstallationType = GetInstallationType(bDeleteOldBackups);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupRoot = OmniaNTCIP1204Adapter_BackupResources(iInstallationType);
 
                 Log("************* End Backup **************");
-                if (bDeleteOldBackups == false)
+                if (bNewInstall == false)
                 {
                     string strPathSetupLog = OSP.TargetDir + @"Installer\OmniaSetupNTCIP1204AdapterCustomActions";
                     string strFilterType = string.Format("*_{0}", MS_NTCIP1204_ADAPTER_SETUP_PRODUCT_LOG);
@@ -440,14 +440,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         }
         public void OmniaIVRIDispatcherAdapter_BackupBeforeUninstall()
         {
-            bool bDeleteOldBackups = false;
-            InstallationType iInstallationType = GetInstallationType(bDeleteOldBackups);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupRoot = OmniaIVRIDispatcherAdapter_BackupResources(iInstallationType);
 
                 Log("************* End Backup **************");
-                if (bDeleteOldBackups == false)
+                if (bNewInstall == false)
                 {
                     string strPathSetupLog = OSP.TargetDir + @"Installer\OmniaSetupIVRIDispatcherAdapterCustomActions";
                     string strFilterType = string.Format("*_{0}", MS_IVRID_ADAPTER_SETUP_PRODUCT_LOG);
@@ -723,14 +723,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         }
         public void OmniaAcyclicaAdapter_BackupBeforeUninstall()
         {
-            bool bDeleteOldBackups = false;
-            InstallationType iInstallationType = GetInstallationType(bDeleteOldBackups);
+            bool bNewInstall = false;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 string strBackupRoot = OmniaAcyclicaAdapter_BackupResources(iInstallationType);
 
                 Log("************* End Backup **************");
-                if (bDeleteOldBackups == false)
+                if (bNewInstall == false)
                 {
                     string strPathSetupLog = OSP.TargetDir + @"Installer\OmniaSetupAcyclicaAdapterCustomActions";
                     string strFilterType = string.Format("*_{0}", MS_ACYC_ADAPTER_SETUP_PRODUCT_LOG);

@@ -173,10 +173,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         // Uninstall backup 
         public void OmniaWIMTransactionAggregator_BackupBeforeUninstall()
         {
-            bool bDebugMode = false;
+            bool bNewInstall = false;
 
             // Check if uninstall or maintance 
-            InstallationType curInstallationType = GetInstallationType(bDebugMode);
+            InstallationType curInstallationType = GetInstallationType(bNewInstall);
 
             // If update do backup 
             if (curInstallationType != InstallationType.NEW_INSTALLATION)
@@ -185,7 +185,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string sBackupDir = OmniaWIMTransactionAggregator_BackupResources(curInstallationType);
 
                 base.Log(@"************* End Backup **************");
-                if(!bDebugMode)
+                if(!bNewInstall)
                 {     
                     // Move to Backup directory
                     string sLogSource = OSP.TargetDir + @"Installer\OmniaSetupWIMTransactionAggregatorCustomActions";
@@ -545,10 +545,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         // Uninstall backup 
         public void OmniaPublicTransportPriority_BackupBeforeUninstall()
         {
-            bool bDebugMode = false;
+            bool bNewInstall = false;
 
             // Check if uninstall or maintance 
-            InstallationType curInstallationType = GetInstallationType(bDebugMode);
+            InstallationType curInstallationType = GetInstallationType(bNewInstall);
 
             // If update do backup 
             if (curInstallationType != InstallationType.NEW_INSTALLATION)
@@ -557,7 +557,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string sBackupDir = OmniaPublicTransportPriority_BackupResources(curInstallationType);
 
                 base.Log(@"************* End Backup **************");
-                if(!bDebugMode)
+                if(!bNewInstall)
                 {     
                     // Move to Backup directory
                     string sLogSource = OSP.TargetDir + @"Installer\OmniaSetupPublicTransportPriorityCustomActions";
@@ -912,10 +912,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         // Uninstall backup 
         public void OmniaMKTTParkAdapter_BackupBeforeUninstall()
         {
-            bool bDebugMode = false;
+            bool bNewInstall = false;
 
             // Check if uninstall or maintance 
-            InstallationType curInstallationType = GetInstallationType(bDebugMode);
+            InstallationType curInstallationType = GetInstallationType(bNewInstall);
 
             // If update do backup 
             if (curInstallationType != InstallationType.NEW_INSTALLATION)
@@ -924,7 +924,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string sBackupDir = OmniaMKTTParkAdapter_BackupResources(curInstallationType);
 
                 base.Log(@"************* End Backup **************");
-                if(!bDebugMode)
+                if(!bNewInstall)
                 {     
                     // Move to Backup directory
                     string sLogSource = OSP.TargetDir + @"Installer\OmniaSetupMKTTParkAdapterCustomActions";

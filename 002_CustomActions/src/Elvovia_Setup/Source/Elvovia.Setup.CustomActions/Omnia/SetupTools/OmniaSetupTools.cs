@@ -51,15 +51,15 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaWAZEAdapter_BackupBeforeUninstall()
         {
-            bool bIsManualRollbackAction = false;
+            bool bNewInstall = false;
 
-            SetupTools.InstallationType iInstallationType = GetInstallationType(bIsManualRollbackAction);
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = this.OmniaWAZEAdapter_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!bIsManualRollbackAction)
+                if (!bNewInstall)
                 {
                     string strSourceBackupDirSetupLog = OSP.TargetDir + @"Installer\" + "OmniaSetupWAZEAdapterCustomActions";
                     string strPattern = string.Format("*_{0}", MS_WAZE_ADAPTER_SETUP_PRODUCT_LOG);
@@ -418,15 +418,15 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaNetworkEvents_BackupBeforeUninstall()
         {
-            bool bIsManualRollbackAction = false;
+            bool bNewInstall = false;
 
-            SetupTools.InstallationType iInstallationType = GetInstallationType(bIsManualRollbackAction);
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = this.OmniaNetworkEvents_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!bIsManualRollbackAction)
+                if (!bNewInstall)
                 {
                     string strSourceBackupDirSetupLog = OSP.TargetDir + @"Installer\" + "OmniaSetupNetworkEventsCustomActions";
                     string strPattern = string.Format("*_{0}", MS_NET_EVENTS_SETUP_PRODUCT_LOG);
@@ -753,15 +753,15 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaTrafficGatewayService_BackupBeforeUninstall()
         {
-            bool bIsManualRollbackAction = false;
+            bool bNewInstall = false;
 
-            SetupTools.InstallationType iInstallationType = GetInstallationType(bIsManualRollbackAction);
+            SetupTools.InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != SetupTools.InstallationType.NEW_INSTALLATION)
             {
                 string strBackupDir = this.OmniaTrafficGatewayService_BackupResources(iInstallationType);
                 Log("************* End Backup **************");
-                if (!bIsManualRollbackAction)
+                if (!bNewInstall)
                 {
                     string strSourceBackupDirSetupLog = OSP.TargetDir + @"Installer\" + "OmniaSetupTrafficGatewayServiceCustomActions";
                     string strPattern = string.Format("*_{0}", MS_TGS_SETUP_PRODUCT_LOG);

@@ -226,9 +226,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaServerBackupBeforeUninstall()
         {
-            bool bOmniaServerInfoBackupNotNeeded = false;
+            bool bNewInstall = false;
 
-            InstallationType iInstallationType = GetInstallationType(bOmniaServerInfoBackupNotNeeded); ;
+            InstallationType iInstallationType = GetInstallationType(bNewInstall); ;
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {                
@@ -251,7 +251,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bOmniaServerInfoBackupNotNeeded)
+                if (!bNewInstall)
                 {
                     // Move OmniaSetupOmniaServer log file under backup folder
                     string strSourceLogPath = OSP.TargetDir + @"Installer\OmniaSetupOmniaServerCustomActions";
@@ -638,9 +638,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         /// </summary>
         public void OmniaCoreManagers_BackupBeforeUninstall()
         {
-            bool bOmniaCoreInfoBackupNotNeeded = false;
+            bool bNewInstall = false;
                         
-            InstallationType iInstallationType = GetInstallationType(bOmniaCoreInfoBackupNotNeeded);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
 
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {                
@@ -648,7 +648,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 Log("************* End Backup **************");
 
-                if (!bOmniaCoreInfoBackupNotNeeded)
+                if (!bNewInstall)
                 {
                     // Move OmniaSetupCoreManagers log file under backup folder
                     string strSourceLogPath = OSP.TargetDir + @"Installer\OmniaSetupCoreManagersCustomActions";
