@@ -303,7 +303,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaNTCIP1203Adapter_UnregisterWinServices()
         {
             // Stop microservices
-            Log(string.Format("NTCIP1203Adapter Services uninstall", new object[0]));
+            Log(string.Format("NTCIP1203Adapter Services uninstall"));
             string strTheInstallerFolder = OSP.TargetDir + "Installer";
 
             this.UnregisterService("NTCIP1203Adapter", strTheInstallerFolder);
@@ -312,7 +312,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaNTCIP1203Adapter_RegisterWinServices()
         {
             // Install microservices
-            Log(string.Format("NTCIP1203Adapter Services Install", new object[0]));
+            Log(string.Format("NTCIP1203Adapter Services Install"));
 
             string strTheInstallerFolder = OSP.TargetDir + "Installer";
             string microServicesTargetdir_root = OSP.TargetDir;

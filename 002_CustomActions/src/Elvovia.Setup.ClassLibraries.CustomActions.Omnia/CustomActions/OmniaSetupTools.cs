@@ -246,8 +246,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaTattileAdapter_SetUpdateInfo(bool bNewInstall)
         {
             // For backup
-            bool bViewLogWin = bNewInstall;
-            InstallationType iInstallationType = GetInstallationType(bViewLogWin);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Update registry entries (if applicable)
@@ -535,8 +534,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaQPROAdapter_SetUpdateInfo(bool bNewInstall)
         {
             // For backup
-            bool bViewLogWin = bNewInstall;
-            InstallationType iInstallationType = GetInstallationType(bViewLogWin);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Update registry entries (if applicable)
@@ -836,8 +834,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaSWARMAdapter_SetUpdateInfo(bool bNewInstall)
         {
             // For backup
-            bool bViewLogWin = bNewInstall;
-            InstallationType iInstallationType = GetInstallationType(bViewLogWin);
+            InstallationType iInstallationType = GetInstallationType(bNewInstall);
             if (iInstallationType != InstallationType.NEW_INSTALLATION)
             {
                 // Update registry entries (if applicable)

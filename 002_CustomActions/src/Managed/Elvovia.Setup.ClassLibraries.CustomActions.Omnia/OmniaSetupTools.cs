@@ -785,8 +785,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         private void OmniaUnregisterAppPoolMediaDownload()
         {
-            string xStorageDir = OSP.StorageDir;
-            WSM.RemoveApplication("MediaDownload", xStorageDir, "AP - OmniaGenetec");
+            WSM.RemoveApplication("MediaDownload", OSP.StorageDir, "AP - OmniaGenetec");
             WSM.RemoveApplicationPool("AP - OmniaGenetec");
         }
 
@@ -826,9 +825,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaGENETECAdapter_RemAppPool()
         {
-            string xStorageDir = OSP.StorageDir;
-
-            WSM.RemoveApplication("Omnia", xStorageDir, "AP - Omnia Genetec MediaDownload");
+            WSM.RemoveApplication("Omnia", OSP.StorageDir, "AP - Omnia Genetec MediaDownload");
             WSM.RemoveApplicationPool("AP - Omnia Genetec");
         }
 

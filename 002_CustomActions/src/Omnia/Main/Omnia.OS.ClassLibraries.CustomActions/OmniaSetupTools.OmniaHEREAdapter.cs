@@ -258,7 +258,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaHEREAdapter_UnregisterWinServices()
         {
             //Init Var
-            Log(string.Format("HEREAdapter  Microservices uninstall", new object[] { }));
+            Log(string.Format("HEREAdapter  Microservices uninstall"));
             string strMicroserviceAccountName = OSP.TargetDir + "Installer";
 
             //Unregister HEREAdapter service
@@ -274,7 +274,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaHEREAdapter_RegisterWinServices()
         {
             //Init Var
-            Log(string.Format("Omnia HERE Adapter Service Install", new object[] { }));
+            Log(string.Format("Omnia HERE Adapter Service Install"));
             string strMicroserviceAccountName = OSP.TargetDir + "Installer";
             string strMicroserviceRootFolder = OSP.TargetDir + "Microservices";
             string strAdapterServicesFolder = strMicroserviceRootFolder + @"\Adapters";
@@ -661,7 +661,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaSetupWCMServiceUnregisterService()
         {
             //Init Var
-            Log(string.Format("Omnia WCM Service uninstall", new object[] { }));
+            Log(string.Format("Omnia WCM Service uninstall"));
             string strMicroserviceRootFolder = OSP.TargetDir;
             string strMicroserviceAccountName = strMicroserviceRootFolder + @"\Installer";
 
@@ -676,7 +676,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaSetupWCMServiceRegisterService()
         {
             //Init Var
-            Log(string.Format("WCM Services Install", new object[] { }));
+            Log(string.Format("WCM Services Install"));
             string strMicroserviceRootFolder = OSP.TargetDir;
             string strMicroserviceAccountName = strMicroserviceRootFolder + @"\Installer";
 
@@ -939,7 +939,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaSurvisionAdapter_UnregisterWinServices()
         {
             //Init Var
-            Log(string.Format("Survision Adapter Microservices uninstall", new object[] { }));
+            Log(string.Format("Survision Adapter Microservices uninstall"));
             string strMicroserviceAccountName = OSP.TargetDir + "Installer";
 
             //Unregister SurvisionAdapter service
@@ -955,7 +955,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaSurvisionAdapter_RegisterWinServices()
         {
             //Init Var
-            Log(string.Format("Omnia Survision Adapter Services Install", new object[] { }));
+            Log(string.Format("Omnia Survision Adapter Services Install"));
             string strMicroserviceAccountName = OSP.TargetDir + "Installer";
             string strMicroserviceRootFolder = OSP.TargetDir + "Microservices";
             string strAdapterServicesFolder = strMicroserviceRootFolder + @"\Adapters";
