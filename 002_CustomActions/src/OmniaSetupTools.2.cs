@@ -27,9 +27,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 return;
             }
 
-            string[] text = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
 
-            foreach (string curr in text)
+            foreach (string curr in files)
             {
                 try
                 {
@@ -322,9 +322,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 return;
             }
 
-            string[] text = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
 
-            foreach (string curr in text)
+            foreach (string curr in files)
             {
                 try
                 {
@@ -597,9 +597,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 return;
             }
 
-            string[] text = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
 
-            foreach (string curr in text)
+            foreach (string curr in files)
             {
                 try
                 {

@@ -96,9 +96,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             if ((strTargetDir != String.Empty) && Directory.Exists(strTargetDir))
             {
-                string[] directories = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+                string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
 
-                foreach (string sFileTarget in directories)
+                foreach (string sFileTarget in files)
                 {
                     try
                     {
@@ -405,9 +405,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             if ((strTargetDir != String.Empty) && Directory.Exists(strTargetDir))
             {
-                string[] directories = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+                string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
 
-                foreach (string sFileTarget in directories)
+                foreach (string sFileTarget in files)
                 {
                     try
                     {
@@ -516,11 +516,11 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string strDir_WinApps = strDirRoot + "WinApps";
             string strDir_Databases = strDirRoot + "Script";
 
-            string iniDir_PgComponentsPatcher = strDir_WinApps + @"\OmniaDbBuilder";
+            string iniDir_OmniaDbBuilder = strDir_WinApps + @"\OmniaDbBuilder";
 
             this.GetDimAndStep(strDir_WinApps, ref lDim, ref iStep);
             this.GetDimAndStep(strDir_Databases, ref lDim, ref iStep);
-            this.GetDimAndStep(iniDir_PgComponentsPatcher, ref lDim, ref iStep);
+            this.GetDimAndStep(iniDir_OmniaDbBuilder, ref lDim, ref iStep);
         }
 
         public string DbMachineBackupResources(InstallationType iInstallationType)

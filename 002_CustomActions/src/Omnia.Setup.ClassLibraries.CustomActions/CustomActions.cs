@@ -15,17 +15,17 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaDataLakeAdapter_UnregisterWinServices()
             {
             Log(string.Format("DataLakeAdapter Services uninstall"));
-            string strQFilePath = this.OSP.TargetDir + "Installer";
+            string strInstallerPath = this.OSP.TargetDir + "Installer";
 
             //Unregistro il servizio (MC)
-            UnregisterService("DataLakeAdapter", strQFilePath);
+            UnregisterService("DataLakeAdapter", strInstallerPath);
             }
 
         private void OmniaDataLakeAdapter_RegisterWinServices()
             {
             Log(string.Format("DataLakeAdapter Services Install"));
 
-            string strQFilePath = this.OSP.TargetDir + "Installer";
+            string strInstallerPath = this.OSP.TargetDir + "Installer";
 
             string strTargetDir = this.OSP.TargetDir;
             string strDirC = strTargetDir + @"Microservices";
@@ -191,8 +191,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             //Cancellazione cartella .\Microservices\Adapters\DataLakeAdapter
             string strDirA = strTargetDir + @"\Adapters";
-            string strDirKeys = strDirA + @"\DataLakeAdapter";
-            this.DeletePathRecursively(strDirKeys, true);
+            string strDirDataLakeAdapter = strDirA + @"\DataLakeAdapter";
+            this.DeletePathRecursively(strDirDataLakeAdapter, true);
             }
 
         public void OmniaDataLakeAdapter_BackupBeforeUninstall()
@@ -382,10 +382,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaARHAdapter_UnregisterWinServices()
             {
             Log(string.Format("ARH Adapter Microservices uninstall"));
-            string strQFilePath = this.OSP.TargetDir + "Installer";
+            string strInstallerPath = this.OSP.TargetDir + "Installer";
 
             //Unregistro il servizio (MC)
-            UnregisterService("ArhAdapter", strQFilePath);
+            UnregisterService("ArhAdapter", strInstallerPath);
             }
 
         #endregion
@@ -396,7 +396,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
             Log(string.Format("Omnia ARH Adapter Services Install"));
 
-            string strQFilePath = this.OSP.TargetDir + "Installer";
+            string strInstallerPath = this.OSP.TargetDir + "Installer";
 
             string strTargetDir = this.OSP.TargetDir;
             string strDirC = strTargetDir + @"Microservices";
@@ -723,10 +723,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         private void OmniaSignalFeedbackExporter_UnregisterWinServices()
             {
             Log(string.Format("SignalFeedbackExporter Services uninstall"));
-            string strQFilePath = this.OSP.TargetDir + "Installer";
+            string strInstallerPath = this.OSP.TargetDir + "Installer";
 
             //Unregistro il servizio (MC)
-            UnregisterService("SignalFeedbackExporter", strQFilePath);
+            UnregisterService("SignalFeedbackExporter", strInstallerPath);
             }
 
         #endregion
@@ -737,7 +737,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             {
             Log(string.Format("SignalFeedbackExporter Services Install"));
 
-            string strQFilePath = this.OSP.TargetDir + "Installer";
+            string strInstallerPath = this.OSP.TargetDir + "Installer";
 
             string strTargetDir = this.OSP.TargetDir;
 

@@ -48,12 +48,12 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 //
                 // Unzip each MICROSERVICE subfolder
-                foreach (string strServiceName in listMS)
+                foreach (string strZipFile in listMS)
                 {
-                    if (File.Exists(strServiceName))
+                    if (File.Exists(strZipFile))
                     {
                         // Unzip microservice folder
-                        if (!UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false))
+                        if (!UnZipFiles(strZipFile, Path.GetDirectoryName(strZipFile), null, false))
                         {
                             bRetCode = false;
                         }
@@ -495,12 +495,12 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 //
                 // Unzip each MICROSERVICE subfolder
-                foreach (string strServiceName in listMS)
+                foreach (string strZipFile in listMS)
                 {
-                    if (File.Exists(strServiceName))
+                    if (File.Exists(strZipFile))
                     {
                         // Unzip microservice folder
-                        if (!UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false))
+                        if (!UnZipFiles(strZipFile, Path.GetDirectoryName(strZipFile), null, false))
                         {
                             bRetCode = false;
                         }
@@ -939,12 +939,12 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                 //
                 // Unzip each MICROSERVICE subfolder
-                foreach (string strServiceName in listMS)
+                foreach (string strZipFile in listMS)
                 {
-                    if (File.Exists(strServiceName))
+                    if (File.Exists(strZipFile))
                     {
                         // Unzip microservice folder
-                        if (!UnZipFiles(strServiceName, Path.GetDirectoryName(strServiceName), null, false))
+                        if (!UnZipFiles(strZipFile, Path.GetDirectoryName(strZipFile), null, false))
                         {
                             bRetCode = false;
                         }

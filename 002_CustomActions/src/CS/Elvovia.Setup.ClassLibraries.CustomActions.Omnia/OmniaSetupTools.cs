@@ -155,9 +155,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser objeconfigigJsonDataParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataParser objFileConfigJsonDataParser = new FileConfigJsonDataParser();
 
-                        FileConfigJsonDataCompareResults objFileConfigJsonDataCompareResults = objeconfigigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        FileConfigJsonDataCompareResults objFileConfigJsonDataCompareResults = objFileConfigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
                         base.Log(objFileConfigJsonDataCompareResults.GetStringInfo());
 
                         objFileConfigJsonDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
@@ -200,10 +200,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                     string strMicroserviceFolder_Backup = OSP.BackupDir + "\\Microservices" + "\\Adapters";
                     string strMicroserviceFolder_Target = OSP.TargetDir + "Microservices" + "\\Adapters";
-                    string strMicroservice_Backup = strMicroserviceFolder_Target + "\\RTMSAdapter";
-                    string strMicroservice_Target = strMicroserviceFolder_Backup + "\\RTMSAdapter";
+                    string strMicroservice_Target = strMicroserviceFolder_Target + "\\RTMSAdapter";
+                    string strMicroservice_Backup = strMicroserviceFolder_Backup + "\\RTMSAdapter";
 
-                    UpdateFileConfigJsonRTMSAdapter(strMicroservice_Backup, strMicroservice_Target, "*settings.json");
+                    UpdateFileConfigJsonRTMSAdapter(strMicroservice_Target, strMicroservice_Backup, "*settings.json");
                 }
                 else
                 {
@@ -460,9 +460,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser objeconfigigJsonDataParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataParser objFileConfigJsonDataParser = new FileConfigJsonDataParser();
 
-                        FileConfigJsonDataCompareResults objFileConfigJsonDataCompareResults = objeconfigigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        FileConfigJsonDataCompareResults objFileConfigJsonDataCompareResults = objFileConfigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
                         base.Log(objFileConfigJsonDataCompareResults.GetStringInfo());
 
                         objFileConfigJsonDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
@@ -504,10 +504,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     string strMicroserviceFolder_Backup = OSP.BackupDir + "\\Microservices" + "\\Adapters";
                     string strMicroserviceFolder_Target = OSP.TargetDir + "Microservices" + "\\Adapters";
-                    string strMicroservice_Backup = strMicroserviceFolder_Target + "\\InstationAdapter";
-                    string strMicroservice_Target = strMicroserviceFolder_Backup + "\\InstationAdapter";
+                    string strMicroservice_Target = strMicroserviceFolder_Target + "\\InstationAdapter";
+                    string strMicroservice_Backup = strMicroserviceFolder_Backup + "\\InstationAdapter";
 
-                    UpdateFileConfigJsonInstation(strMicroservice_Backup, strMicroservice_Target, "*settings.json");
+                    UpdateFileConfigJsonInstation(strMicroservice_Target, strMicroservice_Backup, "*settings.json");
                 }
                 else
                 {
@@ -804,9 +804,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser objeconfigigJsonDataParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataParser objFileConfigJsonDataParser = new FileConfigJsonDataParser();
 
-                        FileConfigJsonDataCompareResults objFileConfigJsonDataCompareResults = objeconfigigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        FileConfigJsonDataCompareResults objFileConfigJsonDataCompareResults = objFileConfigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
                         base.Log(objFileConfigJsonDataCompareResults.GetStringInfo());
 
                         objFileConfigJsonDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
@@ -849,10 +849,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
                     string strMicroserviceFolder_Backup = OSP.BackupDir + "\\Microservices" + "\\Adapters";
                     string strMicroserviceFolder_Target = OSP.TargetDir + "Microservices" + "\\Adapters";
-                    string strMicroservice_Backup = strMicroserviceFolder_Target + "\\Datex2Interface";
-                    string strMicroservice_Target = strMicroserviceFolder_Backup + "\\Datex2Interface";
+                    string strMicroservice_Target = strMicroserviceFolder_Target + "\\Datex2Interface";
+                    string strMicroservice_Backup = strMicroserviceFolder_Backup + "\\Datex2Interface";
 
-                    UpdateFileConfigJsonDatex2Interface(strMicroservice_Backup, strMicroservice_Target, "*settings.json");
+                    UpdateFileConfigJsonDatex2Interface(strMicroservice_Target, strMicroservice_Backup, "*settings.json");
                 }
                 else
                 {

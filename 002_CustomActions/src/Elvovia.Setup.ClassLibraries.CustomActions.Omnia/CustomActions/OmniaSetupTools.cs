@@ -294,14 +294,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser ff = new FileConfigJsonDataParser();
-                        FileConfigJsonDataCompareResults FCINIDataCompareResults = ff.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
-                        base.Log(FCINIDataCompareResults.GetStringInfo());
-                        FCINIDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
+                        FileConfigJsonDataParser fileConfigJsonDataParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataCompareResults fileConfigJsonDataCompareResults = fileConfigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        base.Log(fileConfigJsonDataCompareResults.GetStringInfo());
+                        fileConfigJsonDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
                         //
-                        if (FCINIDataCompareResults != null)
+                        if (fileConfigJsonDataCompareResults != null)
                         {
-                            FCINIDataCompareResults.CopyBackupDirDataToTargetDirData();
+                            fileConfigJsonDataCompareResults.CopyBackupDirDataToTargetDirData();
                         }
                     }
                     catch (Exception ex)
@@ -402,8 +402,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         public void OmniaTattileAdapter_DeleteWorkingDirectories()
         {
             string strProductInstallDir = OSP.TargetDir + @"\Microservices";
-            string strInstallerDir = OSP.TargetDir + @"\Microservices";
-            string stTatAdapterInstallDir = strInstallerDir + @"\Adapters\TattileAdapter";
+            string strMicroservicesDir = OSP.TargetDir + @"\Microservices";
+            string stTatAdapterInstallDir = strMicroservicesDir + @"\Adapters\TattileAdapter";
             base.DeletePathRecursively(stTatAdapterInstallDir, true);
         }
 
@@ -582,14 +582,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser ff = new FileConfigJsonDataParser();
-                        FileConfigJsonDataCompareResults FCINIDataCompareResults = ff.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
-                        base.Log(FCINIDataCompareResults.GetStringInfo());
-                        FCINIDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
+                        FileConfigJsonDataParser fileConfigJsonDataParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataCompareResults fileConfigJsonDataCompareResults = fileConfigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        base.Log(fileConfigJsonDataCompareResults.GetStringInfo());
+                        fileConfigJsonDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
                         //
-                        if (FCINIDataCompareResults != null)
+                        if (fileConfigJsonDataCompareResults != null)
                         {
-                            FCINIDataCompareResults.CopyBackupDirDataToTargetDirData();
+                            fileConfigJsonDataCompareResults.CopyBackupDirDataToTargetDirData();
                         }
                     }
                     catch (Exception ex)
@@ -702,8 +702,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         
         public void OmniaQPROAdapter_DeleteWorkingDirectories()
         {
-            string strInstallerDir = OSP.TargetDir + @"\Microservices";
-            string stQPRODInstallDir = strInstallerDir + @"\Adapters\QPROAdapter";
+            string strMicroservicesDir = OSP.TargetDir + @"\Microservices";
+            string stQPRODInstallDir = strMicroservicesDir + @"\Adapters\QPROAdapter";
             base.DeletePathRecursively(stQPRODInstallDir, true);
         }
 
@@ -882,14 +882,14 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser ff = new FileConfigJsonDataParser();
-                        FileConfigJsonDataCompareResults FCINIDataCompareResults = ff.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
-                        base.Log(FCINIDataCompareResults.GetStringInfo());
-                        FCINIDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
+                        FileConfigJsonDataParser fileConfigJsonDataParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataCompareResults fileConfigJsonDataCompareResults = fileConfigJsonDataParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        base.Log(fileConfigJsonDataCompareResults.GetStringInfo());
+                        fileConfigJsonDataCompareResults.NotifyLogEvent += HandleNotify_JsonLogEvent;
                         //
-                        if (FCINIDataCompareResults != null)
+                        if (fileConfigJsonDataCompareResults != null)
                         {
-                            FCINIDataCompareResults.CopyBackupDirDataToTargetDirData();
+                            fileConfigJsonDataCompareResults.CopyBackupDirDataToTargetDirData();
                         }
                     }
                     catch (Exception ex)

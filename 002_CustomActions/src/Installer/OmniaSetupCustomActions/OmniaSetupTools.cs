@@ -101,10 +101,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             string strBackupMicroserviceCore = strBackupDir + @"\Microservices\Core";
 
-            string strDirAxelPos = Path.Combine(strTargetDirMicroserviceCore, "GreenSplitManager");
-            string strDirAxelPosBackup = Path.Combine(strBackupMicroserviceCore, "GreenSplitManager");
+            string strDirGreenSplitManager = Path.Combine(strTargetDirMicroserviceCore, "GreenSplitManager");
+            string strDirGreenSplitManagerBackup = Path.Combine(strBackupMicroserviceCore, "GreenSplitManager");
 
-            CopyDirectory(strDirAxelPos, strDirAxelPosBackup);
+            CopyDirectory(strDirGreenSplitManager, strDirGreenSplitManagerBackup);
 
             return strBackupDir;
         }
@@ -208,12 +208,12 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             Log("Update actions");
 
 
-            string BrandFileOldDir = OSP.TargetDir + @"Microservices\Core\SignalGroupAggregator";
-            if (Directory.Exists(BrandFileOldDir))
+            string strSignalGroupAggregatorOldDir = OSP.TargetDir + @"Microservices\Core\SignalGroupAggregator";
+            if (Directory.Exists(strSignalGroupAggregatorOldDir))
             {
                 string strInstallerPath = OSP.TargetDir + @"Installer";
                 UnregisterService("SignalGroupAggregator", strInstallerPath);
-                DeletePathRecursively(BrandFileOldDir, true);
+                DeletePathRecursively(strSignalGroupAggregatorOldDir, true);
             }
             bool bGetBackupDirFromRegistry = OSP.GetBackupDirFromRegistry();
             if (bGetBackupDirFromRegistry)
@@ -363,10 +363,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string strBackupMicroserviceCore = strBackupDir + @"\Microservices"; 
             
 
-            string strDirAxelPos = Path.Combine(strTargetDirMicroserviceCore, @"Adapters\APMAdapter");
-            string strDirAxelPosBackup = Path.Combine(strBackupMicroserviceCore, @"Adapters\APMAdapter");
+            string strDirAPMAdapter = Path.Combine(strTargetDirMicroserviceCore, @"Adapters\APMAdapter");
+            string strDirAPMAdapterBackup = Path.Combine(strBackupMicroserviceCore, @"Adapters\APMAdapter");
 
-            CopyDirectory(strDirAxelPos, strDirAxelPosBackup);
+            CopyDirectory(strDirAPMAdapter, strDirAPMAdapterBackup);
             return strBackupDir;
         }
 

@@ -32,20 +32,20 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                     string strBackupCoreDir = OSP.BackupDir + @"\Microservices\Core";
                     string strTargetCoreDir = OSP.TargetDir + @"Microservices\Core";
 
-                    string strBackupEmpathmmDir = strTargetCoreDir + @"\EmpathMessageManager";
-                    string strBackupEmpathmtDir = strTargetCoreDir + @"\EmpathMessageTasks";
+                    string strTargetEmpathmmDir = strTargetCoreDir + @"\EmpathMessageManager";
+                    string strTargetEmpathmtDir = strTargetCoreDir + @"\EmpathMessageTasks";
 
-                    string strEmpathmmDir = strBackupCoreDir + @"\EmpathMessageManager";
-                    string strEmpathmtDir = strBackupCoreDir + @"\EmpathMessageTasks";
+                    string strBackupEmpathmmDir = strBackupCoreDir + @"\EmpathMessageManager";
+                    string strBackupEmpathmtDir = strBackupCoreDir + @"\EmpathMessageTasks";
 
-                    string strBackupMexnDir = strTargetCoreDir + @"\MessageExpirationNotificator";
-                    string strMexnDir = strBackupCoreDir + @"\MessageExpirationNotificator";
+                    string strTargetMexnDir = strTargetCoreDir + @"\MessageExpirationNotificator";
+                    string strBackupMexnDir = strBackupCoreDir + @"\MessageExpirationNotificator";
 
                     //json updates
-                    UpdateFileConfigJsonES(strBackupEmpathmmDir, strEmpathmmDir, "*settings.json"); //empathmm imported settings!
-                    UpdateFileConfigJsonES(strBackupEmpathmtDir, strEmpathmtDir, "*settings.json"); //empathmt imported settings!
+                    UpdateFileConfigJsonES(strTargetEmpathmmDir, strBackupEmpathmmDir, "*settings.json"); //empathmm imported settings!
+                    UpdateFileConfigJsonES(strTargetEmpathmtDir, strBackupEmpathmtDir, "*settings.json"); //empathmt imported settings!
 
-                    UpdateFileConfigJsonES(strBackupMexnDir, strMexnDir, "*settings.json"); //mexn imported settings!
+                    UpdateFileConfigJsonES(strTargetMexnDir, strBackupMexnDir, "*settings.json"); //mexn imported settings!
                 }
                 else
                 {
@@ -182,23 +182,23 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 string strTargetDir = OSP.TargetDir + @"\Microservices";
 
                 string strTargetAdaptersDir = OSP.TargetDir + @"\Microservices";
-                string strSourceGARarGFileName = strTargetAdaptersDir + @"\Adapters\GenetecAdapter-sdk-5.8.zip";
-                string strInstallerGARarGFileName = strTargetAdaptersDir + @"\Adapters\GenetecAdapter-sdk-5.10.zip";
+                string strSourceGAZipFileName = strTargetAdaptersDir + @"\Adapters\GenetecAdapter-sdk-5.8.zip";
+                string strInstallerGAZipFileName = strTargetAdaptersDir + @"\Adapters\GenetecAdapter-sdk-5.10.zip";
 
-                string strSourceGVRarGFileName = strTargetAdaptersDir + @"\Adapters\GenetecVideoManager-sdk-5.8.zip";
-                string strInstallerGVRarGFileName = strTargetAdaptersDir + @"\Adapters\GenetecVideoManager-sdk-5.10.zip";
+                string strSourceGVZipFileName = strTargetAdaptersDir + @"\Adapters\GenetecVideoManager-sdk-5.8.zip";
+                string strInstallerGVZipFileName = strTargetAdaptersDir + @"\Adapters\GenetecVideoManager-sdk-5.10.zip";
 
                 List<string> lstZippedFilesPath = new List<string>();
-                lstZippedFilesPath.Add(strInstallerGARarGFileName);
-                lstZippedFilesPath.Add(strSourceGARarGFileName);
-                lstZippedFilesPath.Add(strInstallerGVRarGFileName);
-                lstZippedFilesPath.Add(strSourceGVRarGFileName);
+                lstZippedFilesPath.Add(strInstallerGAZipFileName);
+                lstZippedFilesPath.Add(strSourceGAZipFileName);
+                lstZippedFilesPath.Add(strInstallerGVZipFileName);
+                lstZippedFilesPath.Add(strSourceGVZipFileName);
 
-                foreach (var strRarGFileName in lstZippedFilesPath)
+                foreach (var strZipFileName in lstZippedFilesPath)
                 {
-                    if (File.Exists(strRarGFileName))
+                    if (File.Exists(strZipFileName))
                     {
-                        if (!UnZipFiles(strRarGFileName, Path.GetDirectoryName(strRarGFileName), null, false))
+                        if (!UnZipFiles(strZipFileName, Path.GetDirectoryName(strZipFileName), null, false))
                         {
                             bRetCode = false;
                         }
@@ -614,7 +614,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
         public void OmniaGENETECAdapter_ConfigureMediaDownload(string strMediaDownloadOrig, string strMediaDownloadDest)
         {
-            bool WarnLabelText = true;
+            bool bMediaDownloadDestValid = true;
 
             Log("Update operations on Storage Video Download");
             try
@@ -628,18 +628,18 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 }
                 else
                 {
-                    WarnLabelText = false;
+                    bMediaDownloadDestValid = false;
                 }
             }
             catch (Exception ex)
             {
-                WarnLabelText = false;
+                bMediaDownloadDestValid = false;
                 Log(string.Format("###ERROR: Genetec MediaDownload Update Operations. Error: {0} \n ", ex.Message));
             }
 
             try
             {
-                if ((!WarnLabelText || string.IsNullOrEmpty(strMediaDownloadDest) ||
+                if ((!bMediaDownloadDestValid || string.IsNullOrEmpty(strMediaDownloadDest) ||
                     Directory.GetDirectoryRoot(strMediaDownloadDest).Contains("C:")) && !strMediaDownloadDest.Contains("MediaDownload"))
                 {
                     DialogResult dr = DialogResult.Cancel;

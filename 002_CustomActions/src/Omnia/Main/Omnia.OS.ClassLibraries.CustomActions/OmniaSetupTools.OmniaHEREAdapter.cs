@@ -22,8 +22,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             if ((strTargetDir != string.Empty) && (Directory.Exists(strTargetDir)))
             {
-                string[] SendingEventsFile = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
-                foreach (string fileName in SendingEventsFile)
+                string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+                foreach (string fileName in files)
                 {
                     try
                     {
@@ -259,10 +259,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             //Init Var
             Log(string.Format("HEREAdapter  Microservices uninstall"));
-            string strMicroserviceAccountName = OSP.TargetDir + "Installer";
+            string strInstallerPath = OSP.TargetDir + "Installer";
 
             //Unregister HEREAdapter service
-            UnregisterService("HEREAdapter", strMicroserviceAccountName);
+            UnregisterService("HEREAdapter", strInstallerPath);
 
            
 
@@ -275,7 +275,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             //Init Var
             Log(string.Format("Omnia HERE Adapter Service Install"));
-            string strMicroserviceAccountName = OSP.TargetDir + "Installer";
+            string strInstallerPath = OSP.TargetDir + "Installer";
             string strMicroserviceRootFolder = OSP.TargetDir + "Microservices";
             string strAdapterServicesFolder = strMicroserviceRootFolder + @"\Adapters";
 
@@ -381,8 +381,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             if ((strTargetDir != string.Empty) && (Directory.Exists(strTargetDir)))
             {
-                string[] SendingEventsFile = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
-                foreach (string fileName in SendingEventsFile)
+                string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+                foreach (string fileName in files)
                 {
                     try
                     {
@@ -663,10 +663,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             //Init Var
             Log(string.Format("Omnia WCM Service uninstall"));
             string strMicroserviceRootFolder = OSP.TargetDir;
-            string strMicroserviceAccountName = strMicroserviceRootFolder + @"\Installer";
+            string strInstallerPath = strMicroserviceRootFolder + @"\Installer";
 
             //Unregister WCM Service
-            UnregisterService("Omnia WCM Service", strMicroserviceAccountName);
+            UnregisterService("Omnia WCM Service", strInstallerPath);
 
         }
 
@@ -678,7 +678,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             //Init Var
             Log(string.Format("WCM Services Install"));
             string strMicroserviceRootFolder = OSP.TargetDir;
-            string strMicroserviceAccountName = strMicroserviceRootFolder + @"\Installer";
+            string strInstallerPath = strMicroserviceRootFolder + @"\Installer";
 
             //WCM Service
             string strWCMServiceFolder = OSP.TargetDir + @"\OmniaWCMService";
@@ -940,10 +940,10 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             //Init Var
             Log(string.Format("Survision Adapter Microservices uninstall"));
-            string strMicroserviceAccountName = OSP.TargetDir + "Installer";
+            string strInstallerPath = OSP.TargetDir + "Installer";
 
             //Unregister SurvisionAdapter service
-            UnregisterService("SurvisionAdapter", strMicroserviceAccountName);
+            UnregisterService("SurvisionAdapter", strInstallerPath);
 
            
 
@@ -956,7 +956,7 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             //Init Var
             Log(string.Format("Omnia Survision Adapter Services Install"));
-            string strMicroserviceAccountName = OSP.TargetDir + "Installer";
+            string strInstallerPath = OSP.TargetDir + "Installer";
             string strMicroserviceRootFolder = OSP.TargetDir + "Microservices";
             string strAdapterServicesFolder = strMicroserviceRootFolder + @"\Adapters";
 
@@ -1062,8 +1062,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
 
             if ((strTargetDir != string.Empty) && (Directory.Exists(strTargetDir)))
             {
-                string[] SendingEventsFile = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
-                foreach (string fileName in SendingEventsFile)
+                string[] files = Directory.GetFiles(strTargetDir, "*settings.json", SearchOption.AllDirectories);
+                foreach (string fileName in files)
                 {
                     try
                     {

@@ -233,8 +233,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser iniTargetDir = new FileConfigJsonDataParser();
-                        FileConfigJsonDataCompareResults result = iniTargetDir.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        FileConfigJsonDataParser configJsonParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataCompareResults result = configJsonParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
                         Log(result.GetStringInfo());
                         result.NotifyLogEvent += new NotifyConfigJsonLogEventHandler(HandleNotify_JsonLogEvent);
                         if (result != null)
@@ -605,8 +605,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser iniTargetDir = new FileConfigJsonDataParser();
-                        FileConfigJsonDataCompareResults result = iniTargetDir.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        FileConfigJsonDataParser configJsonParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataCompareResults result = configJsonParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
                         Log(result.GetStringInfo());
                         result.NotifyLogEvent += new NotifyConfigJsonLogEventHandler(HandleNotify_JsonLogEvent);
                         if (result != null)
@@ -958,8 +958,8 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
                 {
                     try
                     {
-                        FileConfigJsonDataParser iniTargetDir = new FileConfigJsonDataParser();
-                        FileConfigJsonDataCompareResults result = iniTargetDir.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
+                        FileConfigJsonDataParser configJsonParser = new FileConfigJsonDataParser();
+                        FileConfigJsonDataCompareResults result = configJsonParser.Compare(strIniTargetDirectory, strIniBackupDirectory, strFilter);
                         Log(result.GetStringInfo());
                         result.NotifyLogEvent += new NotifyConfigJsonLogEventHandler(HandleNotify_JsonLogEvent);
                         if (result != null)

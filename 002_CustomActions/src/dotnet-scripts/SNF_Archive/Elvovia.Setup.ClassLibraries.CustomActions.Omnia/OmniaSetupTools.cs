@@ -586,9 +586,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
         {
             Log("Update actions");
 
-            bool bNewInstall = OSP.GetBackupDirFromRegistry();
+            bool bHasBackupDir = OSP.GetBackupDirFromRegistry();
 
-            if (bNewInstall)
+            if (bHasBackupDir)
             {
                 if (OSP.BackupDir.Trim() != String.Empty)
                 {

@@ -51,13 +51,13 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string sOmniaTargetDir = OSP.TargetDir + @"\Microservices";
 
             // Workflow Manager Microservices path 
-            string sWowDir = OSP.TargetDir + @"\Microservices";
-            string wowPath = sWowDir + @"\Core\WorkFlowManager";
-            base.DeletePathRecursively(wowPath, true);
+            string sMsDir = OSP.TargetDir + @"\Microservices";
+            string sWorkFlowManagerPath = sMsDir + @"\Core\WorkFlowManager";
+            base.DeletePathRecursively(sWorkFlowManagerPath, true);
 
             // Routing Engine Microservice folder 
-            string wovPath = sWowDir + @"\Core\RoutingEngine";
-            base.DeletePathRecursively(wovPath, true);
+            string sRoutingEnginePath = sMsDir + @"\Core\RoutingEngine";
+            base.DeletePathRecursively(sRoutingEnginePath, true);
         }
         
         // Uninstall actions 
@@ -427,9 +427,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string sOmniaTargetDir = OSP.TargetDir + @"\Microservices";
 
             // WIMT Microservices and Adapters path 
-            string sSwoDir = OSP.TargetDir + @"\Microservices";
-            string swowPath = sSwoDir + @"\Core\WIMTransactionAggregator";
-            base.DeletePathRecursively(swowPath, true);
+            string sMsDir = OSP.TargetDir + @"\Microservices";
+            string sWIMTransactionAggregatorPath = sMsDir + @"\Core\WIMTransactionAggregator";
+            base.DeletePathRecursively(sWIMTransactionAggregatorPath, true);
         }
 
         // Uninstall actions 
@@ -797,9 +797,9 @@ namespace Elvovia.Setup.ClassLibraries.CustomActions.Omnia
             string sOmniaTargetDir = OSP.TargetDir + @"\Microservices";
 
             // SremManager Microservice path 
-            string sSwoDir = OSP.TargetDir + @"\Microservices";
-            string swowPath = sSwoDir + @"\Core\SremManager";
-            base.DeletePathRecursively(swowPath, true);
+            string sMsDir = OSP.TargetDir + @"\Microservices";
+            string sSremManagerPath = sMsDir + @"\Core\SremManager";
+            base.DeletePathRecursively(sSremManagerPath, true);
         }
 
         // Uninstall actions 
