@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Elvovia.Setup.ClassLibraries.CustomActions.Tests
 {
-    public class TrunkTests
+    public class BaseClassesTests
     {
         class ErrorProbe : ErrorInfoSupport
         {
